@@ -1,0 +1,57 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+
+namespace AthleticsManager.App.ViewModels;
+
+/// <summary>Ein Protokoll-Katalogeintrag mit Anlege-Haken.</summary>
+public sealed partial class ProtocolItemVm : ObservableObject
+{
+    public long Id { get; init; }
+    public string Title { get; init; } = "";
+    public string Info { get; init; } = "";
+    /// <summary>Bereits vorhandenes Protokoll.</summary>
+    public bool IsFinished { get; init; }
+    /// <summary>
+    /// Observable, so the tick box and code that sets it stay in step.
+    /// </summary>
+    [ObservableProperty] private bool _isChecked;
+}
+
+/// <summary>Eine Spaltenzeile des Reiters „Spaltenwahl".
+/// Befüllung und Auswertung siehe <see cref="ProtocolsViewModel"/>.</summary>
+public sealed partial class ColumnVm : ObservableObject
+{
+    private readonly ProtocolsViewModel om;
+
+    public ColumnVm(ProtocolsViewModel owner)
+    {
+        om = owner;
+        Key = "";
+        // Backing fields are set directly, so construction raises no change handlers and never
+        // calls ColumnsEdited.
+        _header = "";
+        _width = "";
+    }
+
+    /// <summary>Spaltenkennung.</summary>
+    public string Key { get; init; }
+    /// <summary>
+    /// Setting these through the generated properties, even in an object initializer, notifies the
+    /// owner each time.
+    /// </summary>
+    [ObservableProperty]
+    private bool _visible;
+    [ObservableProperty]
+    private string _header;
+    /// <summary>Breite wie eingegeben.</summary>
+    [ObservableProperty]
+    private string _width;
+
+    /// <summary>Jede Zeilenänderung wird dem Besitzer gemeldet.</summary>
+    partial void OnVisibleChanged(bool value) => om.ColumnsEdited();
+    /// <summary>
+    /// A setter skips its handler when the new value equals the old one, so the owner is told only
+    /// of real changes.
+    /// </summary>
+    partial void OnHeaderChanged(string value) => om.ColumnsEdited();
+    partial void OnWidthChanged(string value) => om.ColumnsEdited();
+}

@@ -1,0 +1,5 @@
+using AthleticsManager.Core.Model;
+
+namespace AthleticsManager.Data.Operations;
+
+public enum RoundState { NotSeeded, Seeded, InProgress, Finished }
