@@ -1,12 +1,5 @@
 namespace AthleticsManager.Licensing;
 
-/// <summary>Что именно скоро закончится — ключ или офлайн-лицензия.</summary>
-public enum LicenseDeadline
-{
-    KeyExpires,
-    OfflineExpires
-}
-
 /// <summary>
 /// Предупреждение о близком конце действия. Предупреждаем за 14 дней.
 /// </summary>

@@ -19,7 +19,7 @@ namespace AthleticsManager.Licensing
 
         // Почему возвращаем null, а не бросаем: любой мусор на входе
         // это просто «ничего не подтверждено».
-        public static byte[] Open(string envelope, RSA publicKey)
+        public static byte[]? Open(string envelope, RSA publicKey)
         {
             string s = envelope.Trim();
             int dot = s.IndexOf('.');

@@ -75,6 +75,20 @@ namespace System.Runtime.CompilerServices
         {
         }
     }
+
+    /// <summary>Нужен компилятору для <c>init</c>-сеттеров.</summary>
+    internal static class IsExternalInit
+    {
+    }
+
+    /// <summary>Нужен компилятору для <c>required</c>-членов.</summary>
+    [AttributeUsageAttribute(AttributeTargets.All, AllowMultiple = true, Inherited = false)]
+    internal sealed class CompilerFeatureRequiredAttribute(string featureName) : Attribute
+    {
+        public string FeatureName { get; } = featureName;
+
+        public bool IsOptional { get; init; }
+    }
 }
 
 namespace System.Diagnostics.CodeAnalysis
