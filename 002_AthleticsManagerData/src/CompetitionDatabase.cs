@@ -146,6 +146,13 @@ namespace AthleticsManager.Data
     /// <summary>Файл собран более новой версией приложения — открывать нельзя, чтобы не испортить его старой.</summary>
     public sealed class NewerFileVersionException : Exception
     {
+        public NewerFileVersionException(int fileVersion, int supportedVersion)
+            : base($"Файл создан более новой версией программы (версия формата {fileVersion}, поддерживается до {supportedVersion}).")
+        {
+            FileVersion = fileVersion;
+            SupportedVersion = supportedVersion;
+        }
+
         public int FileVersion { get; }
         public int SupportedVersion { get; }
     }

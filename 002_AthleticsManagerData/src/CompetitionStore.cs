@@ -221,20 +221,20 @@ namespace AthleticsManager.Data
 
         internal static string GenderCode(Gender g) => g switch
         {
-            Gender.Man => "M",
-            Gender.Woman => "F",
+            Gender.Male => "M",
+            Gender.Female => "F",
             _ => "X",
         };
 
         /// <summary>
-        /// Any code other than "M" or "F", including "X", is read as Gender.None. GenderCode writes
-        /// None as "X", so None round-trips.
+        /// Any code other than "M" or "F", including "X", is read as Gender.Mixed. GenderCode writes
+        /// Mixed as "X", so Mixed round-trips.
         /// </summary>
         internal static Gender GenderOf(string code) => code switch
         {
-            "M" => Gender.Man,
-            "F" => Gender.Woman,
-            _ => Gender.None,
+            "M" => Gender.Male,
+            "F" => Gender.Female,
+            _ => Gender.Mixed,
         };
 
         /// <summary>
@@ -266,7 +266,7 @@ namespace AthleticsManager.Data
         /// string from Iso is read back as DateTimeKind.Unspecified.
         /// </summary>
         internal static System.DateTime? ParseIso(string? s)
-            => s is null ? null
+            => string.IsNullOrEmpty(s) ? null
                 : System.DateTime.Parse(s, CultureInfo.InvariantCulture,
                     DateTimeStyles.RoundtripKind);
 
@@ -488,7 +488,7 @@ namespace AthleticsManager.Data
             public long? HeatId { get; set; }
             public long? Lane { get; set; }
             public long? Mark { get; set; }
-            public string Status { get; set; } = "Ok";
+            public string Status { get; set; } = "OK";
             public string StatusRule { get; set; } = "";
             public long? Wind { get; set; }
             public long? ReactionMs { get; set; }
@@ -523,7 +523,7 @@ namespace AthleticsManager.Data
             /// </summary>
             public HorizontalAttempt ToModel() => Outcome switch
             {
-                "V" => HorizontalAttempt.Valid(new Mark(MarkKind.Length, Mark.GetValueOrDefault()), WindFromTenths(Wind)),
+                "V" => HorizontalAttempt.Valid(new Mark(MarkKind.Distance, Mark.GetValueOrDefault()), WindFromTenths(Wind)),
                 "F" => new HorizontalAttempt(AttemptOutcome.Foul, null, WindFromTenths(Wind)),
                 _ => HorizontalAttempt.Pass,
             };

@@ -58,10 +58,9 @@ internal static class Meta
     {
         yield return ("name", c.Name);
         yield return ("location", c.Location);
-        // Dates are only emitted when Iso returns a value, so a cleared date produces no row here;
-        // an existing start_date or end_date row is not removed by SetCompetition.
-        if (CompetitionStore.Iso(c.StartDate, true) is { } a) yield return ("start_date", a);
-        if (CompetitionStore.Iso(c.EndDate, true) is { } b) yield return ("end_date", b);
+        // A cleared date is written as "", which ParseIso reads back as null.
+        yield return ("start_date", CompetitionStore.Iso(c.StartDate, true) ?? "");
+        yield return ("end_date", CompetitionStore.Iso(c.EndDate, true) ?? "");
         yield return ("organizer", c.Organizer);
         yield return ("chief_judge", c.ChiefJudge);
         yield return ("chief_secretary", c.ChiefSecretary);

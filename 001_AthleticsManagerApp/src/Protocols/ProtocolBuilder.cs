@@ -242,7 +242,7 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
 
     /// <summary>Дата рождения по формату шаблона, иначе — год рождения.</summary>
     private static string Birth(Athlete a, ProtocolTemplate t) =>
-        t.BirthStyle == BirthStyle.Full && a.BirthDate is { } b
+        t.BirthStyle == BirthStyle.Date && a.BirthDate is { } b
             ? b.ToString("dd.MM.yyyy", Ru)
             : a.EffectiveBirthYear?.ToString(Ru) ?? "";
 
@@ -263,11 +263,11 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
     /// <summary>Краткий код статуса результата.</summary>
     private static string StatusCode(ResultStatus s) => s switch
     {
-        ResultStatus.DidNotStart => "DNS",
-        ResultStatus.DidNotFinish => "DNF",
-        ResultStatus.Disqualified => "DQ",
-        ResultStatus.NoMark => "NM",
-        ResultStatus.Scratched => "SCR",
+        ResultStatus.DNS => "DNS",
+        ResultStatus.DNF => "DNF",
+        ResultStatus.DQ => "DQ",
+        ResultStatus.NM => "NM",
+        ResultStatus.SCR => "SCR",
         _ => ""
     };
 
@@ -288,7 +288,7 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
         var p = line.Performance;
         // A non-OK status prints its code and rule number instead of a mark, for example "DQ
         // 168.7".
-        if (line.Status != ResultStatus.Ok) return (StatusCode(line.Status) + " " + RuleCode(p.StatusRule)).Trim();
+        if (line.Status != ResultStatus.OK) return (StatusCode(line.Status) + " " + RuleCode(p.StatusRule)).Trim();
         var mark = Texts.Mark(line.Mark, format);
         if (withPoints && line.CombinedPoints is { } points) mark += " (" + points.ToString(Ru) + ")";
         return mark;
@@ -298,7 +298,7 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
     /// Примечания: коды статусов с полным текстом правила, без повторов, по алфавиту.
     /// </summary>
     private static IReadOnlyList<string> RuleNotes(IEnumerable<Performance> performances) =>
-        performances.Where(p => p is { Status: not ResultStatus.Ok } && p.StatusRule.Trim().Length > 0)
+        performances.Where(p => p is { Status: not ResultStatus.OK } && p.StatusRule.Trim().Length > 0)
             .Select(p => (StatusCode(p.Status) + " " + p.StatusRule.Trim()).Trim())
             .Distinct().OrderBy(s => s, StringComparer.CurrentCulture).ToList();
 
@@ -319,10 +319,8 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
         var distance = round.CombinedDiscipline is { } c
             ? int.TryParse(new string(c.TakeWhile(char.IsDigit).ToArray()), out var n) ? n : 0
             : ev.Distance ?? 0;
-        // Wind counts for runs of 1–200 m that are not relays, and for all hurdles and
-        // steeplechase races.
-        return discipline == Discipline.Run && !ev.IsRelay && distance is > 0 and <= 200 ||
-               discipline is Discipline.Hurdles or Discipline.Steeplechase;
+        // Wind counts for runs (hurdles included) of 1–200 m that are not relays.
+        return discipline == Discipline.Track && !ev.IsRelay && distance is > 0 and <= 200;
     }
 
     private RoundStandings? SafeStandings(Round round)
@@ -357,7 +355,7 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
                     lines[l.Performance.EntryId] = line = new ResultLine(
                         d.Entries.First(e => e.Id == l.Performance.EntryId));
                 line.Rounds[r.Id] = l;
-                if (l.Status != ResultStatus.Ok || l.Mark is not { } m) continue;
+                if (l.Status != ResultStatus.OK || l.Mark is not { } m) continue;
                 // Best keeps the best valid mark over all rounds. Lines with a non-OK status or no
                 // mark leave it as it was.
                 if (line.Best is not { } note || m.IsBetterThan(note)) line.Best = m;
@@ -424,7 +422,7 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
         var last = rounds[^1];
         // LastRounds shows only the final round. Otherwise every round that has performances gets
         // its own result column; with none, the last round stands alone.
-        var stages = t.Rounds == RoundsChoice.LastRounds
+        var stages = t.Rounds == RoundsLayout.FinalOnly
             ? new List<Round>(1) { last }
             : rounds.Where(r => d.PerformancesOf(r).Any()).ToList();
         if (stages.Count == 0) stages = [last];
@@ -492,7 +490,7 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
                                         ? LineResult(s) + " " + Texts.Qualification(q)
                                         : LineResult(s)
                                     : "", true));
-                            if (t.Shows("reaction") && IsTrackTime(ev) && ev.Discipline == Discipline.Run
+                            if (t.Shows("reaction") && IsTrackTime(ev) && ev.Discipline == Discipline.Track
                                 && t.Column("reaction") is { } rt)
                                 columns.Add((new(rt.Header, rt.Width, ColumnAlign.Right),
                                     (l, _) => l.Rounds.TryGetValue(round.Id, out var s) &&
@@ -732,7 +730,7 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
                         (p, _) => lines.TryGetValue(p.Id, out var s) ? LineResult(s) : "", true));
                     break;
                 case "reaction":
-                    if (!start && !field && ev.Discipline == Discipline.Run)
+                    if (!start && !field && ev.Discipline == Discipline.Track)
                         columns.Add((new(c.Header, c.Width, ColumnAlign.Right),
                             (p, _) => p.ReactionTimeMs is { } ms
                                 ? (ms / 1000m).ToString("0.000", System.Globalization.CultureInfo.InvariantCulture)
@@ -960,7 +958,7 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
                 .ThenBy(x => x.e.Number).ThenBy(x => x.r.Number))
             {
                 // Only performances with a number count as competitors.
-                var count = d.PerformancesOf(r).Count(p => p.Number != null);
+                var count = d.PerformancesOf(r).Count(p => p.HeatId is not null);
                 // A first round with no numbered performances yet counts all entries of the event.
                 if (count == 0 && r.Number == 1) count = d.EntriesOf(ev).Count(); // первый раунд — все заявленные
                 table.Row(visible.Select(c => c.Key switch

@@ -1,9 +1,5 @@
 namespace AthleticsManager.App.Protocols;
 
-
-using AthleticsManager.Core.Competitions;
-using AthleticsManager.Core.Forms;
-
 /// <summary>
 /// The type of protocol chosen for printing.
 /// </summary>

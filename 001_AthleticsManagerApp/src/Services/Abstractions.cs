@@ -1,8 +1,6 @@
 namespace AthleticsManager.App.Services;
 
 
-using AthleticsManager.Core.Competitions;
-using AthleticsManager.Data.Backup;
 using AthleticsManager.Licensing;
 using AthleticsManager.Reports;
 

@@ -6,7 +6,7 @@ namespace AthleticsManager.App.Services;
 public sealed class LicenseStatus
 {
     /// <remarks>Неизменяемое состояние DTO.</remarks>
-    public LicenseCheck Check { get; init; } = new();
+    public LicenseCheck Check { get; init; } = new() { State = LicenseState.NotActivated };
     public LicenseWarning? Warning { get; init; }
     public RefreshResult? Refresh { get; init; }
 }

@@ -1,5 +1,4 @@
 using AthleticsManager.App.Infrastructure;
-using AthleticsManager.Core.Entities;
 using AthleticsManager.Licensing;
 using System.IO;
 using System.Security.Cryptography;
@@ -14,7 +13,7 @@ public sealed class ActivationOutcome
     /// <remarks>Неизменяемое состояние DTO.</remarks>
     public bool Success => Error == ActivationError.None && RejectedLicense is null;
     public ActivationError Error { get; init; }
-    /// <summary>С какой даты перенос открыт, — только для <see cref="ActivationError.TransferCoolingDown"/>.</summary>
+    /// <summary>С какой даты перенос открыт, — только для <see cref="ActivationError.TransferTooSoon"/>.</summary>
     public DateTimeOffset? TransferAvailableFrom { get; init; }
     /// <summary>Лицензия не прошла проверку — это уже не отказ сервера.</summary>
     public LicenseCheck? RejectedLicense { get; init; }
@@ -78,12 +77,12 @@ public sealed class LicenseService(AppPaths paths, IMachineInfo machine, RSA lic
         request.Transfer = transfer;
         var response = await server.ActivateAsync(request, ct).ConfigureAwait(false);
         // A response with no error and no licence still counts as a failure, reported as
-        // BindingRejected.
-        if (response.Error != ActivationError.None || response.License is null)
+        // BadRequest.
+        if ((response.Error ?? ActivationError.None) != ActivationError.None || response.License is null)
         {
             return new ActivationOutcome
             {
-                Error = response.Error == ActivationError.None ? ActivationError.BindingRejected : response.Error,
+                Error = (response.Error ?? ActivationError.None) == ActivationError.None ? ActivationError.BadRequest : response.Error!.Value,
                 TransferAvailableFrom = response.TransferAvailableFrom,
             };
         }
@@ -139,7 +138,7 @@ public sealed class LicenseService(AppPaths paths, IMachineInfo machine, RSA lic
         }
 
         var envelope = response.License;
-        if (envelope is not null && response.Error == ActivationError.None)
+        if (envelope is not null && (response.Error ?? ActivationError.None) == ActivationError.None)
         {
             // Install re-verifies the returned envelope, so a bad renewal yields Failed and keeps
             // the old file.
@@ -148,11 +147,10 @@ public sealed class LicenseService(AppPaths paths, IMachineInfo machine, RSA lic
 
         // Отзыв — только такие причины: лицензия больше не положена. Прочее
         // не отбирает установленное.
-        if (response.Error is ActivationError.KeyUnknown
-            or ActivationError.SubscriptionLapsed
+        if (response.Error is ActivationError.UnknownKey
+            or ActivationError.Expired
             or ActivationError.Blocked
-            or ActivationError.MachineUnknown
-            or ActivationError.Revoked)
+            or ActivationError.NotBound)
         {
             Remove(current.KeyId, response.Error);
             return RefreshResult.Revoked;
@@ -175,7 +173,7 @@ public sealed class LicenseService(AppPaths paths, IMachineInfo machine, RSA lic
         var response = await server.UnbindAsync(Request(current.KeyId), ct).ConfigureAwait(false);
         // Errors meaning the server no longer holds the binding still allow local removal; any
         // other error keeps the licence.
-        if (response.Error is not (ActivationError.None or ActivationError.KeyUnknown or ActivationError.MachineUnknown or ActivationError.Revoked))
+        if ((response.Error ?? ActivationError.None) is not (ActivationError.None or ActivationError.UnknownKey or ActivationError.NotBound or ActivationError.Blocked))
         {
             return false;
         }
@@ -246,7 +244,7 @@ public sealed class LicenseService(AppPaths paths, IMachineInfo machine, RSA lic
         public string? LastKey { get; set; }
 
         /// <summary>Почему сервер перестал считать привязку действующей
-        /// (<see cref="ActivationError.Revoked"/> и другие) — иначе пользователь не
+        /// (<see cref="ActivationError.Blocked"/> и другие) — иначе пользователь не
         /// узнал бы причину: файл лицензии при отзыве удаляется сразу.</summary>
         [JsonPropertyName("refusal")]
         public string? Refusal { get; set; }

@@ -66,7 +66,7 @@ public static class LicenseTexts
         var deadline = warning.Deadline.AddSeconds(-1).ToLocalTime().DateTime;
         // An offline-validity warning uses its own text whatever the key type. Otherwise only a
         // Demo key gets the demo text, and every other type gets the subscription text.
-        var key = warning.Kind == LicenseDeadline.OfflineValidity
+        var key = warning.Kind == LicenseDeadline.OfflineExpires
             ? Strings.LicenseWarning_Offline
             : license.Type == LicenseKeyType.Demo ? Strings.LicenseWarning_Demo : Strings.LicenseWarning_Subscription;
         // The resource text receives the deadline as argument 0 and the days left as argument 1.

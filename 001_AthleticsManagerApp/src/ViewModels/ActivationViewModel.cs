@@ -41,7 +41,7 @@ public sealed partial class ActivationViewModel : ObservableObject
         _license = license;
         // Den Grund einer zuletzt abgelehnten Aktivierung bzw. den Lizenzzustand erklären und den Schlüssel
         // vor-ausfüllen (aus der Lizenz oder dem zuletzt verwendeten Schlüssel).
-        _message = current.State == LicenseState.Valid && license.LastRefusal is { } refusal
+        _message = current.State == LicenseState.NotActivated && license.LastRefusal is { } refusal
             ? LicenseTexts.DescribeRefusal(refusal)
             : LicenseTexts.Describe(current);
         // Prefill order: key of the current licence, then the last key used, else empty.
@@ -93,7 +93,7 @@ public sealed partial class ActivationViewModel : ObservableObject
             }
 
             // Transfer nur anbieten, wenn der Fehler wirklich „schon aktiviert" heißt.
-            CanTransfer = outcome.Error == ActivationError.AlreadyActivated;
+            CanTransfer = outcome.Error == ActivationError.BoundToOtherMachine;
 
             // A rejected licence message takes precedence over the generic error description.
             var rejected = outcome.RejectedLicense;

@@ -96,7 +96,7 @@ public sealed partial class EntriesViewModel : ObservableObject
         var entries = _event == null ? [] : data.EntriesOf(_event).ToList();
 
         // Entries with at least one official performance; the row is marked seeded from this set.
-        var seeded = data.Performances.Where(p => p.OfficialResult).Select(p => p.EntryId).ToHashSet();
+        var seeded = data.Performances.Where(p => p.HeatId is not null).Select(p => p.EntryId).ToHashSet();
         var members = data.RelayMembers.ToLookup(m => m.EntryId);
         var athletes = data.Athletes.ToDictionary(a => a.Id);
         var format = _session.Format;

@@ -80,7 +80,7 @@ public sealed partial class FieldEntryViewModel : ObservableObject
         NeedsHeight = false;
         IsFinished = false;
         FinishedText = "";
-        if (round is null || kind == ResultKind.None)
+        if (round is null || kind == ResultKind.Track)
         {
             HasSlot = false;
             return;
@@ -195,7 +195,7 @@ public sealed partial class FieldEntryViewModel : ObservableObject
         // The current performance always comes from this list, so index is not -1 here.
         var index = ordered.ToList().FindIndex(p => p.Id == current.Id);
         return ordered.Skip(index + 1).Concat(ordered.Take(index))
-            .Where(p => p.Status is ResultStatus.OK or ResultStatus.DidNotStart)
+            .Where(p => p.Status is ResultStatus.OK or ResultStatus.DNS)
             .Take(3)
             .Select(p => Texts.Participant(d, d.Entries.First(e => e.Id == p.EntryId)));
     }

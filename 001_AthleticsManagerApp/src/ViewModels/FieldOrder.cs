@@ -12,9 +12,9 @@ public sealed record AttemptSlot(Performance Performance, int Attempt, long? Hei
 public static class FieldOrder
 {
     /// <summary>
-    /// Only these two statuses take part in ordering; anyone else is skipped.
+    /// Only athletes still competing (status OK) take part in ordering; anyone else is skipped.
     /// </summary>
-    private static bool Active(Performance p) => p.Status is ResultStatus.InProgress or ResultStatus.Registered;
+    private static bool Active(Performance p) => p.Status is ResultStatus.OK;
 
     /// <summary>The first attempts run in the given order; when the series is split, the remaining attempts run among the finalists in reverse ranking order.</summary>
     public static AttemptSlot? NextHorizontal(Round round, IReadOnlyList<Performance> ordered)

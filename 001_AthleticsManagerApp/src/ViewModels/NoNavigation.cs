@@ -1,5 +1,3 @@
-using AthleticsManager.Core.Enums;
-
 namespace AthleticsManager.App.ViewModels;
 
 /// <summary>

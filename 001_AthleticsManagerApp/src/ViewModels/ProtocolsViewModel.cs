@@ -78,12 +78,12 @@ public sealed partial class ProtocolsViewModel : ObservableObject
 
     // ------------------------------------------------------------------ свойства
 
-    public bool HasItems => Editing?.Kind is ProtocolKind.Start or ProtocolKind.Results or ProtocolKind.Reaction;
+    public bool HasItems => Editing?.Kind is ProtocolKind.StartList or ProtocolKind.Results or ProtocolKind.RoundResults;
 
     public bool IsResults => Editing?.Kind == ProtocolKind.Results;
 
     public bool HasColumns => Editing is not null
-        && Editing.Kind is not (ProtocolKind.Announcement or ProtocolKind.Winners);
+        && Editing.Kind is not (ProtocolKind.Judges or ProtocolKind.Regions);
 
     public bool CanDelete => SelectedTemplate is { BuiltIn: false };
 
@@ -474,7 +474,7 @@ public sealed partial class ProtocolsViewModel : ObservableObject
         {
             fresh.AddRange(Data.Events.Select(EventItem));
         }
-        else if (kind is ProtocolKind.Start or ProtocolKind.Reaction)
+        else if (kind is ProtocolKind.StartList or ProtocolKind.RoundResults)
         {
             fresh.AddRange(Data.Events.SelectMany(e => Data.RoundsOf(e).Select(r =>
             {
@@ -484,7 +484,7 @@ public sealed partial class ProtocolsViewModel : ObservableObject
                     Id = r.Id,
                     Title = AthletesViewModel.EventTitle(e) + " — " + r.Name,
                     Info = Texts.Enum(state),
-                    IsFinished = state == RoundState.Completed,
+                    IsFinished = state == RoundState.Finished,
                 };
             })));
         }
@@ -515,15 +515,15 @@ public sealed partial class ProtocolsViewModel : ObservableObject
     private ProtocolItemVm EventItem(AthleticsManager.Core.Model.Event e)
     {
         var rounds = Data.RoundsOf(e).Select(r => (Round: r, State: RoundQueries.State(Data, r))).ToList();
-        bool done = rounds.Count > 0 && rounds.All(s => s.State == RoundState.Completed);
+        bool done = rounds.Count > 0 && rounds.All(s => s.State == RoundState.Finished);
         // With one round the status is that round's own. With several, it is the name and state of
         // the last round that has left Pending, falling back to the first round's state. For
         // example, with rounds Heats Completed and Final Pending, the text is "Heats: " followed
         // by the Completed label.
         string info = done
-            ? Texts.Enum(RoundState.Completed)
-            : rounds.Count == 0 ? Texts.Enum(RoundState.Pending)
-            : rounds.LastOrDefault(s => s.State != RoundState.Pending) is { Round: { } current } sel && rounds.Count > 1
+            ? Texts.Enum(RoundState.Finished)
+            : rounds.Count == 0 ? Texts.Enum(RoundState.NotSeeded)
+            : rounds.LastOrDefault(s => s.State != RoundState.NotSeeded) is { Round: { } current } sel && rounds.Count > 1
                 ? current.Name + ": " + Texts.Enum(sel.State)
                 : Texts.Enum(rounds[0].State);
         return new ProtocolItemVm { Id = e.Id, Title = AthletesViewModel.EventTitle(e), Info = info, IsFinished = done };

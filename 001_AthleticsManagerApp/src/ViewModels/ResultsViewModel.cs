@@ -124,7 +124,7 @@ public sealed partial class ResultsViewModel : ObservableObject
         {
             Rows.Clear();
             HeatOptions.Clear();
-            Entry.Show(null, ResultKind.Mark, false, null, Array.Empty<long>());
+            Entry.Show(null, ResultKind.Track, false, null, Array.Empty<long>());
             return;
         }
 
@@ -135,7 +135,7 @@ public sealed partial class ResultsViewModel : ObservableObject
             : ev.Discipline;
         var kind = Disciplines.IsVertical(definition) ? ResultKind.Vertical
             : Disciplines.IsHorizontal(definition) ? ResultKind.Horizontal
-            : ResultKind.Mark;
+            : ResultKind.Track;
         MarkKind = CompetitionStore.RoundMarkKind(ev, round);
         IsCombined = RoundQueries.IsCombined(ev);
 
@@ -146,7 +146,7 @@ public sealed partial class ResultsViewModel : ObservableObject
         // a code starting with "100" gives 100 and one with no leading digits gives 0, which never
         // counts as a windy sprint.
         var distance = name is null ? ev.Distance ?? 0 : int.TryParse(new string(name.TakeWhile(char.IsDigit).ToArray()), out var n) ? n : 0;
-        HasWind = (kind == ResultKind.Mark && definition == Discipline.Sprint && !ev.IsRelay && distance is > 0 and <= 200)
+        HasWind = (kind == ResultKind.Track && definition == Discipline.Track && !ev.IsRelay && distance is > 0 and <= 200)
                   || definition is Discipline.LongJump or Discipline.TripleJump;
 
         var heats = d.HeatsOf(round).ToList();
@@ -175,7 +175,7 @@ public sealed partial class ResultsViewModel : ObservableObject
         {
             standings = RoundQueries.Standings(d, round);
         }
-        catch (Rules.RuleException violation)
+        catch (Core.Rules.RuleException violation)
         {
             TieInfo = Texts.Rule(violation.Violation);
         }
@@ -235,7 +235,7 @@ public sealed partial class ResultsViewModel : ObservableObject
         {
             var line = lines.TryGetValue(p.Id, out var found) ? found : null;
             var e = entries[p.EntryId];
-            row.Mark = p.Status != ResultStatus.Ok ? Texts.Status(p.Status) : Texts.Mark(p.Mark, Format);
+            row.Mark = p.Status != ResultStatus.OK ? Texts.Status(p.Status) : Texts.Mark(p.Mark, Format);
             // An athlete competing out of competition never shows a place, even when the standings
             // give one.
             row.Place = line?.Place is { } place && !e.OutOfCompetition ? place.ToString(CultureInfo.CurrentCulture) : "";
@@ -267,12 +267,12 @@ public sealed partial class ResultsViewModel : ObservableObject
                 return;
             }
 
-            if (Kind == ResultKind.Mark && heats > 0)
+            if (Kind == ResultKind.Track && heats > 0)
             {
                 // With mirror-lane seeding the number going through is the next round's lanes
                 // times its heats, with at least one heat; for example 8 lanes and 2 heats give
                 // 16. Otherwise the current rule's total across this round's heats is used.
-                var into = next.Seeding.LaneAssignment == LaneAssignment.MirrorLane
+                var into = next.Seeding.LaneAssignment == LaneAssignment.Standard
                     ? next.Seeding.Lanes * Math.Max(1, next.Seeding.HeatCount ?? 1)
                     : round.Advancement.Total(heats);
                 // The rule the round already holds is appended so it can always be selected, even
@@ -326,7 +326,7 @@ public sealed partial class ResultsViewModel : ObservableObject
             var parsed = default(Mark);
             // An invalid mark is never committed: the text stays in the cell with a hint and the
             // store is left unchanged.
-            if (!MarkFormat.TryParse(text, MarkKind, ref parsed))
+            if (!MarkFormat.TryParse(text, MarkKind, out parsed))
             {
                 row.SetError("Mark", Texts.MarkHint(MarkKind));
                 return;
@@ -343,7 +343,7 @@ public sealed partial class ResultsViewModel : ObservableObject
             // Clearing the cell also clears any status the row carried.
             if (mark is null)
             {
-                ResultOperations.SetStatus(w, new[] { id }, ResultStatus.Ok, "");
+                ResultOperations.SetStatus(w, new[] { id }, ResultStatus.OK, "");
             }
         });
     }
@@ -366,7 +366,7 @@ public sealed partial class ResultsViewModel : ObservableObject
             // Retyping a valid attempt with no wind keeps the wind already stored for that
             // attempt, so correcting a distance does not erase its wind reading. This only applies
             // to an attempt that already exists.
-            if (attempt is { Outcome: AttemptOutcome.Made } made
+            if (attempt is { Outcome: AttemptOutcome.Valid } made
                 && made.Wind is null && cell.Index < Data.Performances.First(p => p.Id == id).HorizontalAttempts.Count
                 && existing.Wind is { } carried)
             {
@@ -451,8 +451,8 @@ public sealed partial class ResultsViewModel : ObservableObject
     {
         var id = row.PerformanceId;
         var rule = row.StatusRule.Trim();
-        _session.Run(string.Format(CultureInfo.CurrentCulture, Strings.Action_Status, Who(row), Texts.Status(ResultStatus.OtherRule)),
-            w => ResultOperations.SetStatus(w, new[] { id }, rule.Length > 0 ? ResultStatus.OtherRule : ResultStatus.Ok, rule));
+        _session.Run(string.Format(CultureInfo.CurrentCulture, Strings.Action_Status, Who(row), Texts.Status(ResultStatus.DQ)),
+            w => ResultOperations.SetStatus(w, new[] { id }, rule.Length > 0 ? ResultStatus.DQ : ResultStatus.OK, rule));
     }
 
     [RelayCommand]

@@ -127,7 +127,7 @@ public sealed partial class StandingsViewModel : ObservableObject
                     PlaceKey = e.OutOfCompetition ? int.MaxValue : line.Place ?? int.MaxValue,
                     BibKey = Texts.BibKey(Texts.Bib(d, e)),
                     // Statused performances stand after every would-be mark (37 §12).
-                    MarkKey = line.Status == ResultStatus.Ok ? Texts.MarkKey(line.Mark) : long.MaxValue,
+                    MarkKey = line.Status == ResultStatus.OK ? Texts.MarkKey(line.Mark) : long.MaxValue,
                     HeatKey = line.HeatNumber ?? int.MaxValue,
                     Place = e.OutOfCompetition
                         ? AthleticsManager.App.Resources.Strings.Standings_OutOfCompetition
@@ -135,7 +135,7 @@ public sealed partial class StandingsViewModel : ObservableObject
                     Bib = Texts.Bib(d, e),
                     Name = Texts.Participant(d, e),
                     Team = Texts.TeamOf(d, e),
-                    Result = line.Status == ResultStatus.Ok
+                    Result = line.Status == ResultStatus.OK
                         ? Texts.Mark(line.Mark, format)
                           + (line.CombinedPoints is { } cp ? $" ({cp.ToString(CultureInfo.CurrentCulture)})" : "")
                         : Texts.Status(line.Status),
@@ -193,7 +193,7 @@ public sealed partial class StandingsViewModel : ObservableObject
                 Team = Texts.TeamOf(d, s.Entry),
                 Total = s.Total.ToString(CultureInfo.CurrentCulture),
                 Disciplines = s.Disciplines.Select(l => l is null ? "" :
-                    l.Status == ResultStatus.Ok
+                    l.Status == ResultStatus.OK
                         ? Texts.Mark(l.Mark, format) + " (" + l.CombinedPoints.GetValueOrDefault().ToString(CultureInfo.CurrentCulture) + ")"
                         : Texts.Status(l.Status)).ToList(),
             });

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 using AthleticsManager.App.Resources;
-using AthleticsManager.Core.Texts;
 using AthleticsManager.Data;
 using AthleticsManager.Data.Operations;
 using CommunityToolkit.Mvvm.ComponentModel;

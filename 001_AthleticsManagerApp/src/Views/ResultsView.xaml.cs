@@ -202,7 +202,7 @@ public partial class ResultsView : UserControl
             return;
         }
 
-        grid.Columns.Add(Text(Strings.Column_Place, nameof(ResultRowVm.Place), 50, nameof(ResultRowVm.PlaceKey), MaskedEdit(MaskKind.Integer), nameof(ResultRowVm.PlaceText), Strings.Results_PlaceHint));
+        grid.Columns.Add(Text(Strings.Column_Place, nameof(ResultRowVm.Place), 50, nameof(ResultRowVm.PlaceKey), MaskedEdit(MaskKind.Integer), "PlaceText", Strings.Results_PlaceHint));
         // The heat column appears only when all heats are listed together; inside one heat it
         // would repeat a single value.
         if (vm.SelectedHeat is null)
@@ -221,7 +221,7 @@ public partial class ResultsView : UserControl
         {
             case ResultKind.Track:
                 grid.Columns.Add(Text(Strings.Column_Result, nameof(ResultRowVm.Mark), 90, nameof(ResultRowVm.MarkKey),
-                    MaskedEdit(vm.MarkMask, allowStatus: true), nameof(ResultRowVm.BestText), Strings.Hint_Status));
+                    MaskedEdit(vm.MarkMask, allowStatus: true), "BestText", Strings.Hint_Status));
                 // Heat place is shown within a single heat, or when places in heats decide who
                 // goes on to the next round.
                 if (vm.SelectedHeat is not null || vm.HasNextRound)

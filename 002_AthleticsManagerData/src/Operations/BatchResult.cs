@@ -13,5 +13,5 @@ public sealed class BatchResult
     /// <summary>
     /// Things that were skipped and why.
     /// </summary>
-    public List<(long athleteId, Core.Rules.RuleViolation reason)> Skipped { get; } = new();
+    public List<(long Id, Core.Rules.RuleViolation Reason)> Skipped { get; } = new();
 }

@@ -102,11 +102,11 @@ public static class EventOperations
         if (old.Discipline != ev.Discipline || old.IsRelay != ev.IsRelay || old.CombinedType != ev.CombinedType)
         {
             if (results.Any(RoundQueries.HasResult))
-                throw new RuleException(RuleCode.РодВидаСРезультатами);
+                throw new RuleException(RuleCode.CannotChangeDisciplineWithResults);
         }
 
         if (old.IsRelay != ev.IsRelay && d.EntriesOf(old).Any())
-            throw new RuleException(RuleCode.ФормаВидаСЗаявками);
+            throw new RuleException(RuleCode.CannotChangeDisciplineWithResults);
         // A change to Mixed never conflicts with entries. Otherwise each entrant whose gender
         // differs from the new one counts, and the count goes into the error.
         if (ev.Gender != Gender.Mixed && old.Gender != ev.Gender)
@@ -115,7 +115,7 @@ public static class EventOperations
                 e => GenderOf(d, e) is { } g && g != ev.Gender);
             if (stranger > 0)
             {
-                throw new RuleException(RuleCode.СменаРодаСЗаявками, stranger);
+                throw new RuleException(RuleCode.GenderChangeConflictsWithEntries, stranger);
             }
         }
 
@@ -156,9 +156,9 @@ public static class EventOperations
 
         if (old.MarkKind != ev.MarkKind)
         {
-            // Only entries holding a Time or Distance mark are cleared, since those marks no
-            // longer fit the new mark kind.
-            foreach (var e in d.EntriesOf(old).Where(e => e.Mark is Time or Distance))
+            // Only entries holding a seed, season or personal best are cleared, since those marks
+            // no longer fit the new mark kind.
+            foreach (var e in d.EntriesOf(old).Where(e => e.SeedMark is not null || e.SeasonBest is not null || e.PersonalBest is not null))
             {
                 e.SeedMark = e.SeasonBest = e.PersonalBest = null;
                 w.UpdateEntry(e);
@@ -212,7 +212,7 @@ public static class EventOperations
         foreach (var r in rs.Skip(names.Count))
         {
             if (d.PerformancesOf(r).Any())
-                throw new RuleException(RuleCode.КругСВыступлениями, r.Name);
+                throw new RuleException(RuleCode.CannotRemoveRoundWithResults, r.Name);
             w.DeleteRound(r.Id);
         }
         for (var i = 0; i < names.Count; i++)
@@ -260,7 +260,7 @@ public static class EventOperations
             // The check runs after the change, so a change that clears the name rejects the
             // operation; rounds updated before it in this call stay saved.
             if (string.IsNullOrWhiteSpace(r.Name))
-                throw new RuleException(RuleCode.КругБезИмени, r.Number);
+                throw new RuleException(RuleCode.RoundNameRequired, r.Number);
             w.UpdateRound(r);
         }
     }

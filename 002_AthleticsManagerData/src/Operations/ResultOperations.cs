@@ -34,9 +34,9 @@ public static class ResultOperations
         // The "or" patterns bind inside the "is", so this reads as a mark given and a status among
         // these four; clearing the mark never changes the status.
         if (mark is not null && p.Status is ResultStatus.DNS or ResultStatus.DNF
-            or ResultStatus.NM or ResultStatus.NH)
+            or ResultStatus.NM)
         {
-            p.Status = ResultStatus.Valid;
+            p.Status = ResultStatus.OK;
             p.StatusRule = "";
         }
 
@@ -117,7 +117,7 @@ public static class ResultOperations
         // [mark, pass].
         while (attempts.Count > 0 &&
                (attempts[attempts.Count - 1] is null ||
-                (attempt is null && attempts[attempts.Count - 1]!.Value.Outcome == AttemptOutcome.NoMark)))
+                (attempt is null && attempts[attempts.Count - 1]!.Value.Outcome == AttemptOutcome.Foul)))
             attempts.RemoveAt(attempts.Count - 1);
 
         // Nulls left inside the list become passes, so an attempt set at index 3 on an empty list
@@ -134,8 +134,8 @@ public static class ResultOperations
         // DNF and a disqualification are left alone; only statuses that attempts contradict go
         // back to valid.
         if (p.HorizontalAttempts.Count > 0
-            && p.Status is ResultStatus.DNS or ResultStatus.NM or ResultStatus.NH)
-            p.Status = ResultStatus.Valid;
+            && p.Status is ResultStatus.DNS or ResultStatus.NM)
+            p.Status = ResultStatus.OK;
 
         w.UpdatePerformance(p);
     }
@@ -156,7 +156,7 @@ public static class ResultOperations
         // Heights are matched by value, so an entry at the same height is replaced, never
         // duplicated.
         var heights = p.VerticalAttempts
-            .Where(h => h.Height.Value != height.Value)
+            .Where(h => h.Mark.Value != height.Value)
             .ToList();
 
         if (a.Length > 0)
@@ -164,17 +164,17 @@ public static class ResultOperations
 
         // The whole series judged together, and reported as a rule violation.
         try { _ = new VerticalSeries(heights); }
-        catch (FormatException e) { throw new RuleException(RuleCode.HeightsNotOrdered, e.Message); }
+        catch (FormatException e) { throw new RuleException(RuleCode.InvalidHeightAttempts, e.Message); }
 
         // And lowest first.
-        p.VerticalAttempts = heights.OrderBy(h => h.Height.Value).ToList();
+        p.VerticalAttempts = heights.OrderBy(h => h.Mark.Value).ToList();
 
         if (p.VerticalAttempts.Count > 0)
         {
             p.Mark = null;
 
-            if (p.Status is ResultStatus.DNS or ResultStatus.NM or ResultStatus.NH)
-                p.Status = ResultStatus.Valid;
+            if (p.Status is ResultStatus.DNS or ResultStatus.NM)
+                p.Status = ResultStatus.OK;
         }
 
         w.UpdatePerformance(p);
@@ -189,7 +189,7 @@ public static class ResultOperations
         // Ids are gathered first because each call below loads and writes the store again.
         var performances = w.Load().Performances
             .Where(p => p.RoundId == roundId &&
-                        p.VerticalAttempts.Any(h => h.Height.Value == height.Value))
+                        p.VerticalAttempts.Any(h => h.Mark.Value == height.Value))
             .Select(p => p.Id)
             .ToList();
 
@@ -229,11 +229,11 @@ public static class ResultOperations
             // A line with no tie span has no place that can be set, and the dash is the message
             // shown.
             if (from is null || to is null)
-                throw new RuleException(RuleCode.PlaceOutOfRange, "—");
+                throw new RuleException(RuleCode.InvalidPlace, "—");
 
             // Both ends are inclusive, so a tie from 3 to 5 accepts 3, 4 or 5.
             if (value < from.Value || value > to.Value)
-                throw new RuleException(RuleCode.PlaceOutOfRange,
+                throw new RuleException(RuleCode.InvalidPlace,
                     $"{from}–{to}");
 
             // Two competitors never share an overridden place: whoever held this one

@@ -12,7 +12,7 @@ namespace AthleticsManager.Data.Operations
     public static class ResultQueries
     {
         // Kombinierter Mehrkampf: Gesamtliste einer Punktequalifikation (Berechnung in Core.Combined).
-        public static IReadOnlyList<CombinedLine> Combined(CompetitionData d, Event ev)
+        public static IReadOnlyList<CombinedLine> Combined(this CompetitionData d, Event ev)
         {
             var rounds = d.RoundsOf(ev).ToList();
             // Each round becomes a lookup keyed by entry id; ToDictionary throws if one entry
@@ -53,7 +53,7 @@ namespace AthleticsManager.Data.Operations
 
         // Disziplinpunkte je Team: Zuordnung Starter→Team, Punkte nach
         // den in den Einstellungen hinterlegten Regeln ("Disziplinpunkte gesamt" je Team).
-        public static IReadOnlyDictionary<long, decimal> EventPoints(CompetitionData d, Event ev)
+        public static IReadOnlyDictionary<long, decimal> EventPoints(this CompetitionData d, Event ev)
         {
             var teams = d.Teams.ToDictionary(t => t.Id);
             var scored = TeamScorer.ScoreEvent(FinalPlaces(d, ev).Select(x => new ScoringLine<Team>(x.Item1.Id,
@@ -90,9 +90,9 @@ namespace AthleticsManager.Data.Operations
                     // without a team are dropped by OfType.
                     foreach (var t in ep.Keys.Select(k => RoundQueries.TeamOf(d, entries[k])).OfType<long>().Distinct())
                         eventsPerTeam[t] = eventsPerTeam.TryGetValue(t, out var c) ? c + 1 : 1;
-                    // This assumes every scored entry has a team; .Value throws for one that has
-                    // none.
-                    points.AddRange(ep.Select(kv => (teams[RoundQueries.TeamOf(d, entries[kv.Key])!.Value], kv.Value)));
+                    // Entries without a team score for no team and are left out of the sums.
+                    points.AddRange(ep.Where(kv => RoundQueries.TeamOf(d, entries[kv.Key]) is not null)
+                        .Select(kv => (teams[RoundQueries.TeamOf(d, entries[kv.Key])!.Value], kv.Value)));
                 }
                 // A gender whose events yielded no points gets no table at all.
                 if (points.Count == 0) continue;

@@ -39,9 +39,9 @@ public static class RoundDefaults
             r.Seeding = new SeedingOptions
             {
                 Lanes = 12,
-                HeatAssignment = HeatAssignment.ALPHA,
-                HeatOrder = HeatOrder.ByLane,
-                LaneAssignment = LaneAssignment.BY_ALPHABET
+                HeatAssignment = HeatAssignment.Random,
+                HeatOrder = HeatOrder.Random,
+                LaneAssignment = LaneAssignment.Random
             };
             // Field events get 3 attempts in earlier rounds and 6 in the last round.
             r.Attempts = last ? 6 : 3;
@@ -51,15 +51,15 @@ public static class RoundDefaults
                 r.Advancement = new AdvancementRule { ByMark = 12 };
             }
         }
-        else if (discipline == Discipline.Road
+        else if (discipline == Discipline.CrossCountry
             || (!ev.IsRelay && distance >= (combinedCode is null ? 1000 : 800)))
         {
             r.Seeding = new SeedingOptions
             {
-                Lanes = discipline == Discipline.Road ? 500 : 16,
-                HeatAssignment = HeatAssignment.ALPHA,
-                HeatOrder = HeatOrder.FastestLast,
-                LaneAssignment = LaneAssignment.BY_INITIAL_DRAW
+                Lanes = discipline == Discipline.CrossCountry ? 500 : 16,
+                HeatAssignment = HeatAssignment.Random,
+                HeatOrder = HeatOrder.WorstToBest,
+                LaneAssignment = LaneAssignment.Random
             };
             if (!last)
             {
@@ -71,9 +71,9 @@ public static class RoundDefaults
             r.Seeding = new SeedingOptions
             {
                 Lanes = 8,
-                HeatAssignment = HeatAssignment.SERPENTINE,
-                HeatOrder = HeatOrder.FastestLast,
-                LaneAssignment = LaneAssignment.BY_RESULTS,
+                HeatAssignment = HeatAssignment.Serpentine,
+                HeatOrder = HeatOrder.WorstToBest,
+                LaneAssignment = LaneAssignment.Standard,
                 LaneDraw = settings.DefaultLaneDraw
             };
             if (!last)

@@ -28,9 +28,12 @@ public static partial class RoundQueries
     /// The round that follows <paramref name="round"/> within the same event, or
     /// <c>null</c> for the final.
     /// </summary>
-    public static Round? NextRound(CompetitionData d, Round round) => d.Rounds
+    public static Round? NextRound(this CompetitionData d, Round round) => d.Rounds
         .Where(r => r.EventId == round.EventId && r.Number > round.Number)
         .OrderBy(r => r.Number).FirstOrDefault();
+
+    /// <summary>A combined event (decathlon, heptathlon…) whose rounds are its disciplines.</summary>
+    public static bool IsCombined(this Event ev) => ev.Discipline == Discipline.Combined && ev.CombinedType is not null;
 
     /// <summary>
     /// True when a <paramref name="p"/> records any outcome: a mark, attempts,
@@ -38,7 +41,7 @@ public static partial class RoundQueries
     /// </summary>
     public static bool HasResult(Performance p) =>
         p.Mark is not null || p.HorizontalAttempts.Count > 0 || p.VerticalAttempts.Count > 0
-            || p.Status != ResultStatus.Valid;
+            || p.Status != ResultStatus.OK;
 
     /// <summary>The lifecycle state of a round, from its seeding and recorded results.</summary>
     public static RoundState State(CompetitionData d, Round round)
@@ -65,7 +68,7 @@ public static partial class RoundQueries
     /// results still rank the athletes.
     /// </para>
     /// </summary>
-    public static RoundStandings Standings(CompetitionData d, Round round)
+    public static RoundStandings Standings(this CompetitionData d, Round round)
     {
         // Re-read the round from the loaded data so the calculation uses its current fields, not
         // those of the instance passed in.
@@ -85,8 +88,8 @@ public static partial class RoundQueries
         }
         catch (FormatException e)
         {
-            // A mark that cannot be read is reported as invalid entry data.
-            throw new RuleException(RuleCode.InvalidEntry, e.Message);
+            // A height series that cannot be read is reported as invalid height attempts.
+            throw new RuleException(RuleCode.InvalidHeightAttempts, e.Message);
         }
     }
 
@@ -118,7 +121,7 @@ public static partial class RoundQueries
 
             // A withdrawn athlete drops out of every later phase.
             var abandoned = new HashSet<long>(d.Performances.Where(p => earlier.Contains(p.RoundId)
-                && p.Status == ResultStatus.Abandoned).Select(p => p.EntryId));
+                && p.Status == ResultStatus.DNF).Select(p => p.EntryId));
 
             // Combined phases ignore the previous phase's standings; each is reseeded from seed
             // marks.
@@ -134,13 +137,13 @@ public static partial class RoundQueries
 
         // Qualifiers are only taken from a round where every counted entry has a result.
         if (State(d, previous) != RoundState.Finished)
-            throw new RuleException(RuleCode.RoundNotFinished, previous.Name);
+            throw new RuleException(RuleCode.PreviousRoundNotFinished, previous.Name);
 
         var standings = Standings(d, previous);
         // A tie at the cut-off has to be settled before the next round can be filled, so no
         // partial qualifier list is returned.
         if (standings.TiedAtCutoffEntryIds.Count > 0)
-            throw new RuleException(RuleCode.TiedAtCutoff, standings.TiedAtCutoffEntryIds.Count);
+            throw new RuleException(RuleCode.TieAtCutoff, standings.TiedAtCutoffEntryIds.Count);
 
         return standings.QualifiedEntryIds;
     }
@@ -167,7 +170,7 @@ public static partial class RoundQueries
     /// The team of this entry: the athlete's team for an individual entry, the relay
     /// team's team otherwise.
     /// </summary>
-    public static long? TeamOf(CompetitionData d, Entry entry)
+    public static long? TeamOf(this CompetitionData d, Entry entry)
     {
         // An athlete id takes precedence over a relay team id; an unknown athlete gives null
         // rather than falling through to the relay team.
@@ -196,7 +199,7 @@ public static partial class RoundQueries
         // The length and character check runs on the normalized text, but the exception reports
         // the text as given.
         if (normalized.Length > 3 || normalized.Any(c => c is not ('O' or 'X' or '-')))
-            throw new RuleException(RuleCode.InvalidEntry, text);
+            throw new RuleException(RuleCode.InvalidHeightAttempts, text);
         return normalized;
     }
 }

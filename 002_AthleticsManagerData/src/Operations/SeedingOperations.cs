@@ -139,7 +139,7 @@ public static class SeedingOperations
 
         // При распределении по порядку номер дорожки не может превышать их число;
         // в остальных случаях верхней границы нет.
-        var maximum = round.Seeding.LaneAssignment == LaneAssignment.InOrder
+        var maximum = round.Seeding.LaneAssignment == LaneAssignment.Standard
             ? round.Seeding.Lanes
             : int.MaxValue;
 
@@ -200,7 +200,7 @@ public static class SeedingOperations
             // Any change to an entry that has a result is refused, including a move caused by a
             // swap.
             if (existing is not null && RoundQueries.HasResult(existing))
-                throw new RuleException(RuleCode.HasResult);
+                throw new RuleException(RuleCode.CannotChangeSeededRound);
 
             if (target.HeatId is null)
             {
@@ -241,7 +241,7 @@ public static class SeedingOperations
         foreach (var p in moving)
         {
             if (RoundQueries.HasResult(p))
-                throw new RuleException(RuleCode.HasResult);
+                throw new RuleException(RuleCode.CannotChangeSeededRound);
             w.DeletePerformance(p.Id);
         }
     }
@@ -273,7 +273,7 @@ public static class SeedingOperations
         var members = data.Performances.Where(p => p.HeatId == heatId).ToList();
 
         if (members.Any(RoundQueries.HasResult))
-            throw new RuleException(RuleCode.HasResult);
+            throw new RuleException(RuleCode.CannotChangeSeededRound);
 
         foreach (var p in members)
             w.DeletePerformance(p.Id);

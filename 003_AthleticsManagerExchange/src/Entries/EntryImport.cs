@@ -162,7 +162,7 @@ public sealed class EntryImport
         if (gender is not null && ev is not null &&
             ev.Gender != Gender.Mixed && ev.Gender != gender)
         {
-            Error(r, new RuleViolation(RuleCode.GenderMixed));
+            Error(r, new RuleViolation(RuleCode.GenderMismatch));
             return false;
         }
 
@@ -322,7 +322,7 @@ public sealed class EntryImport
 
         if (ev.Gender != Gender.Mixed && gender != ev.Gender)
         {
-            Error(r, new RuleViolation(RuleCode.GenderMixed));
+            Error(r, new RuleViolation(RuleCode.GenderMismatch));
             return false;
         }
 
@@ -504,7 +504,7 @@ public sealed class EntryImport
         // When only an event of the other gender matches, a gender-rule violation is reported
         // rather than "not found".
         if (decision?.OtherGenderOnly == true)
-            Error(r, new RuleViolation(RuleCode.GenderMixed));
+            Error(r, new RuleViolation(RuleCode.GenderMismatch));
         else
             Error(r, decision?.State == MappingState.Ambiguous
                 ? ImportIssueCode.EventAmbiguous : ImportIssueCode.EventNotFound, text);

@@ -82,9 +82,6 @@ public sealed class PersonRecord
     public string Note { get; set; } = "";
 }
 
-/// <summary>One reading of an entry file.</summary>
-public enum EntryFormat { Table, LynxPad }
-
 /// <summary>Values of an entry file that need reading: genders, birth dates,
 /// names. Kept here so both formats read the same words.</summary>
 public static class RecordFields

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
 using ExcelDataReader;
 
 namespace AthleticsManager.Exchange.Text;
@@ -14,6 +15,9 @@ namespace AthleticsManager.Exchange.Text;
 public static class Spreadsheet {
     public const int MaxRows = 20_000;
     public const int MaxColumns = 100;
+
+    // ExcelDataReader needs code page 1251 and the other legacy code pages for .xls files.
+    static Spreadsheet() => Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 
     public static bool IsSpreadsheet(string path) {
         var header = new byte[8];

@@ -4,8 +4,11 @@ using System.Text;
 namespace AthleticsManager.Exchange.Text;
 
 public static class TextFile {
+    // Code page 1251 is not built into .NET; its provider is registered once, before first use.
+    static TextFile() => Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+
     /// <summary>
-    /// Code page 1251 has to be available to Encoding.GetEncoding on the running platform.
+    /// Code page 1251, made available to Encoding.GetEncoding by the static constructor.
     /// </summary>
     public static Encoding Windows1251 => Encoding.GetEncoding(1251);
 

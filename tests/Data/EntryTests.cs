@@ -1,0 +1,56 @@
+using AthleticsManager.Core.Marks;
+using AthleticsManager.Core.Model;
+using AthleticsManager.Core.Rules;
+using AthleticsManager.Data.Operations;
+
+namespace AthleticsManager.Tests.Data;
+
+public class EntryTests
+{
+    [Fact]
+    public void TeamsAthletesBibsAndRelayTeams()
+    {
+        using var f = new DataFile();
+        var dinamo = f.Run(w => EntryOperations.FindOrCreateTeam(w, "Динамо"))!.Value;
+        Assert.Equal(dinamo, f.Run(w => EntryOperations.FindOrCreateTeam(w, " динамо ")));
+        var spartak = f.Run(w => EntryOperations.FindOrCreateTeam(w, "Спартак"))!.Value;
+        var b = f.Athlete("Борисов", teamId: spartak);
+        var a = f.Athlete("Алексеев", teamId: dinamo);
+        Assert.Throws<RuleException>(() => f.Athlete(" "));
+
+        f.Run(w => EntryOperations.AssignBibs(w, null!, BibOrder.ByName, 101));
+        Assert.Equal([(a, "101"), (b, "102")], f.Data.Athletes.OrderBy(x => x.Bib).Select(x => (x.Id, x.Bib)));
+
+        var relays = f.Run(w => new[] { EntryOperations.CreateRelayTeam(w, dinamo, Gender.Male), EntryOperations.CreateRelayTeam(w, dinamo, Gender.Male) });
+        Assert.Equal(["А", "Б"], relays.Select(r => r.Designation));
+        var relay = f.Run(w => EventOperations.Create(w, new Event { Name = "4×100 м", Discipline = Discipline.Track, Distance = 400, IsRelay = true, RelayLegs = 4 }, []));
+        Assert.Equal(1, f.Run(w => EntryOperations.EnterRelays(w, relay.Id, [relays[0].Id])).Done);
+        var entry = f.Data.Entries.Single();
+        f.Run(w => EntryOperations.SetRelayLeg(w, entry.Id, 1, a));
+        f.Run(w => EntryOperations.SetRelayLeg(w, entry.Id, 3, a));
+        Assert.Equal([(3, a)], f.Data.RelayMembers.Select(m => (m.Leg, m.AthleteId)));
+
+        // A deleted team leaves its athletes without a team and takes its relay teams (and their entries) along.
+        f.Run(w => w.DeleteTeam(dinamo));
+        var d = f.Data;
+        Assert.Equal(((long?)null, 0, 0, 0), (d.Athletes.First(x => x.Id == a).TeamId, d.RelayTeams.Count, d.Entries.Count, d.RelayMembers.Count));
+    }
+
+    [Fact]
+    public void Enter_SkipsWithAReason_AndAWithdrawalIsRefusedOnceAResultExists()
+    {
+        using var f = new DataFile();
+        var ev = f.Event("100 м", Discipline.Track, 100);
+        var man = f.Athlete("Иванов");
+        var woman = f.Athlete("Петрова", Gender.Female);
+        var r = f.Run(w => EntryOperations.Enter(w, ev.Id, [man, woman, man]));
+        Assert.Equal((1, woman, RuleCode.GenderMismatch), (r.Done, r.Skipped.Single().Id, r.Skipped.Single().Reason.Code));
+
+        var entry = f.Data.Entries.Single();
+        var p = f.Seed(f.Data.RoundsOf(ev).Single()).Single();
+        f.Run(w => ResultOperations.SetMark(w, p.Id, new Mark(MarkKind.Time, 10500)));
+        var u = f.Run(w => EntryOperations.Unenter(w, [entry.Id]));
+        Assert.Equal((0, RuleCode.CannotUnenterSeeded), (u.Done, u.Skipped.Single().Reason.Code));
+        Assert.Single(f.Data.Entries);
+    }
+}
