@@ -72,7 +72,7 @@ public static class Texts
 
     /// <summary>Short status word; empty for OK.</summary>
     public static string Status(ResultStatus status)
-        => status == ResultStatus.OK ? "" : Enum(status);
+        => status == ResultStatus.OK ? "" : Lookup($"Status_{status}") ?? status.ToString();
 
     /// <summary>
     /// A status typed into a mark cell: the words of <see cref="InputMasks.StatusCodes"/> or the
