@@ -53,7 +53,7 @@ public static class Texts
         Col.Coach => Strings.Column_Coach,
         Col.License => Strings.Column_License,
         Col.Note => Strings.Column_Note,
-        Col.EventNumber => Strings.Column_Number,
+        Col.EventNumber => Strings.Editor_Number,
         Col.EventName => Strings.Column_Event,
         Col.SeedMark => Strings.Column_SeedMark,
         Col.SeasonBest => Strings.Column_SeasonBest,
@@ -75,28 +75,18 @@ public static class Texts
         => status == ResultStatus.OK ? "" : Lookup($"Status_{status}") ?? status.ToString();
 
     /// <summary>
-    /// A status typed into a mark cell: the words of <see cref="InputMasks.StatusCodes"/> or the
-    /// status texts themselves; null for anything else.
+    /// A status typed into a mark cell: one of the words of <see cref="InputMasks.StatusCodes"/>
+    /// (the shown status texts are among them); null for anything else.
     /// </summary>
-    public static ResultStatus? ParseStatus(string text)
+    public static ResultStatus? ParseStatus(string text) => text.Trim().ToLowerInvariant() switch
     {
-        var word = text.Trim().ToLowerInvariant();
-        if (word.Length == 0) return null;
-        switch (word)
-        {
-            case "ня" or "н/я" or "dns": return ResultStatus.DNS;
-            case "сош" or "dnf": return ResultStatus.DNF;
-            case "дк" or "dq": return ResultStatus.DQ;
-            case "бр" or "б/р" or "nm" or "nh": return ResultStatus.NM;
-            case "снят" or "scr": return ResultStatus.SCR;
-        }
-        foreach (var status in System.Enum.GetValues<ResultStatus>())
-        {
-            if (status != ResultStatus.OK && string.Equals(Status(status), word, StringComparison.CurrentCultureIgnoreCase))
-                return status;
-        }
-        return null;
-    }
+        "ня" or "н/я" or "dns" => ResultStatus.DNS,
+        "сош" or "dnf" => ResultStatus.DNF,
+        "дк" or "dq" => ResultStatus.DQ,
+        "бр" or "б/р" or "nm" or "nh" => ResultStatus.NM,
+        "снят" or "scr" => ResultStatus.SCR,
+        _ => null,
+    };
 
     /// <summary>"Q" by place, "q" by mark, empty when not through.</summary>
     public static string Qualification(Core.Rounds.Qualification? qualification) => qualification switch

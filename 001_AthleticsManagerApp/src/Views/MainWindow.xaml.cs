@@ -69,11 +69,14 @@ public partial class MainWindow : Window
             return;
         }
 
+        // No work goes on without a licence: the window waits, disabled, for the activation.
         _reactivating = true;
         _licenseTimer.Stop();
-        _gate(_ =>
+        IsEnabled = false;
+        _gate(active =>
         {
             _reactivating = false;
+            IsEnabled = true;
             _licenseTimer.Start();
             _ = _vm.LicenseTickAsync();
         }, Close);
