@@ -49,7 +49,7 @@ public class ReportExportTests
     }
 
     // Glyphs are written as hex glyph ids; each font's ToUnicode map turns them back into text.
-    private static string PageText(PdfPage page)
+    internal static string PageText(PdfPage page)
     {
         var fonts = page.Resources.Elements.GetDictionary("/Font")!;
         var maps = fonts.Elements.Keys.ToDictionary(k => k[1..], k =>

@@ -575,11 +575,11 @@ public sealed partial class EventEditorViewModel : EditableRow
         // starts there and never below 1; it always ends at 5. Example: rounds 1 and 2 held gives
         // heldThrough 2 and offers 2, 3, 4, 5; nothing held offers 1 to 5.
         RoundCounts = Enumerable.Range(Math.Max(1, heldThrough), 6 - Math.Max(1, heldThrough)).ToList();
-        // A round whose marks are times gets a time standard; every other kind is written as
-        // points here.
-        StandardMask = round is not null && ev is not null &&
-            CompetitionStore.RoundMarkKind(ev, round) == MarkKind.Time
-            ? MaskKind.Time : MaskKind.Points;
+        // A round's standard is written in the round's own kind of mark: time, points or metres.
+        StandardMask = round is not null && ev is not null
+            ? CompetitionStore.RoundMarkKind(ev, round) switch
+            { MarkKind.Time => MaskKind.Time, MarkKind.Points => MaskKind.Points, _ => MaskKind.Metres }
+            : MaskKind.Points;
 
         List<Round> rounds = ev is null ? [] : d.RoundsOf(ev).ToList();
         var marks = _session.Format;

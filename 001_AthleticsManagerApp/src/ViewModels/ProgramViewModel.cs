@@ -430,7 +430,7 @@ public sealed partial class ProgramViewModel : ObservableObject
     {
         // A new event takes the active gender filter so it stays visible in the list; without a
         // filter it defaults to Male.
-        var ev = new Event { Name = Strings.Event_NewName, Gender = GenderFilter ?? Gender.Male, Discipline = Discipline.Track };
+        var ev = new Event { Name = Strings.Event_NewName, Gender = GenderFilter ?? Gender.Male, Discipline = Discipline.Track, RelayLegs = 4 };
         if (!_session.Run(Strings.Action_AddEvent, w => EventOperations.Create(w, ev, RoundNames.For(ev, 1))))
         {
             return;

@@ -220,9 +220,10 @@ public sealed partial class ResultsViewModel : ObservableObject
             .ThenBy(p => p.Id)
             .ToList();
 
+        // Rows are filled inside their load bracket, so the editable setters do not save what was read.
         RowSync.Sync(Rows, performances, p => p.Id, r => r.PerformanceId,
-            p => FillRow(new ResultRowVm(this) { PerformanceId = p.Id }, p),
-            (r, p) => FillRow(r, p));
+            p => { var row = new ResultRowVm(this) { PerformanceId = p.Id }; row.Load(() => FillRow(row, p)); return row; },
+            (r, p) => r.Load(() => FillRow(r, p)));
 
         RefreshAdvancement(round, ev, heats.Count, standings);
         Entry.Show(round, kind, HasWind, SelectedHeat, heights);
@@ -235,6 +236,33 @@ public sealed partial class ResultsViewModel : ObservableObject
         {
             var line = lines.TryGetValue(p.Id, out var found) ? found : null;
             var e = entries[p.EntryId];
+            row.AthleteId = e.AthleteId;
+            row.Heat = p.HeatId is { } hid ? heatNumbers[hid].ToString(CultureInfo.CurrentCulture) : "";
+            row.HeatKey = p.HeatId is { } hk ? heatNumbers[hk] : int.MaxValue;
+            row.Lane = p.Lane?.ToString(CultureInfo.CurrentCulture) ?? "";
+            row.LaneKey = p.Lane ?? int.MaxValue;
+            row.Bib = Texts.Bib(d, e);
+            row.BibKey = Texts.BibKey(row.Bib);
+            row.Name = Texts.Participant(d, e);
+            row.Team = Texts.TeamOf(d, e);
+            row.HeatPlace = line?.HeatPlace?.ToString(CultureInfo.CurrentCulture) ?? "";
+            row.HeatPlaceKey = line?.HeatPlace ?? int.MaxValue;
+            row.PlaceKey = line?.Place ?? int.MaxValue;
+            row.Best = Texts.Mark(line?.Mark, Format);
+            row.MarkKey = Texts.MarkKey(line?.Mark);
+            row.Qualification = Texts.Qualification(line?.Qualification);
+            row.Points = line?.CombinedPoints?.ToString(CultureInfo.CurrentCulture) ?? "";
+            row.Wind = line?.Mark is null ? "" : Texts.Wind(line.Horizontal?.BestAttempt?.Wind ?? p.Wind, Format);
+            row.TieFrom = line?.TieFrom;
+            row.TieTo = line?.TieTo;
+            row.Tie = line?.TieUnresolved == true;
+            row.PlaceOverridden = p.PlaceOverride is not null || p.HeatPlaceOverride is not null;
+            // One cell per attempt column, or per height column.
+            var cells = kind == ResultKind.Horizontal
+                ? Enumerable.Range(0, attemptCount).Select(i => i < p.HorizontalAttempts.Count ? Texts.Attempt(p.HorizontalAttempts[i], Format) : "").ToList()
+                : kind == ResultKind.Vertical ? heights.Select(h => FieldOrder.AttemptsAt(p, h)).ToList() : new List<string>();
+            RowSync.Fill(row.Attempts, cells, () => new AttemptCellVm(this, row) { Index = row.Attempts.Count },
+                (c, t) => c.Load(() => c.Text = t), _ => false, false);
             row.Mark = p.Status != ResultStatus.OK ? Texts.Status(p.Status) : Texts.Mark(p.Mark, Format);
             // An athlete competing out of competition never shows a place, even when the standings
             // give one.
