@@ -83,7 +83,7 @@ public partial class EventMatcher(IReadOnlyList<Event> events)
             ("высот", Model.Discipline.HighJump), ("шест", Model.Discipline.PoleVault),
             ("ядр", Model.Discipline.ShotPut), ("толкан", Model.Discipline.ShotPut),
             ("диск", Model.Discipline.DiscusThrow), ("молот", Model.Discipline.HammerThrow),
-            ("копь", Model.Discipline.JavelinThrow), ("копье", Model.Discipline.JavelinThrow),
+            ("копь", Model.Discipline.JavelinThrow),
             ("кросс", Model.Discipline.CrossCountry), ("многобор", Model.Discipline.Combined),
             ("десятибор", Model.Discipline.Combined), ("семибор", Model.Discipline.Combined),
             ("пятибор", Model.Discipline.Combined),

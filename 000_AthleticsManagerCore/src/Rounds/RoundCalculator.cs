@@ -42,9 +42,9 @@ public static class RoundCalculator
             (w.Line.TieFrom, w.Line.TieTo) = (from, to);
             w.Line.TieUnresolved = open;
         });
-        ranked = ranked.Select((w, i) => (w, i)).OrderBy(x => x.w.Line.Place).ThenBy(x => x.i).Select(x => x.w).ToList();
+        ranked = ranked.OrderBy(w => w.Line.Place).ToList();
         var byHeat = ranked.Where(w => w.Line.Performance.HeatId is not null)
-            .GroupBy(w => w.Line.Performance.HeatId).OrderBy(g => g.First().Line.HeatNumber ?? int.MaxValue)
+            .GroupBy(w => w.Line.Performance.HeatId)
             .Select(g => g.OrderBy(w => w, cmp).ToList()).ToList();
         foreach (var heat in byHeat)
             Rank(heat, cmp, w => w.Line.Performance.HeatPlaceOverride, w => w.Line.Place!.Value, (w, place, from, to, open) =>

@@ -34,18 +34,19 @@ public static class Seeder
         var groups = Enumerable.Range(0, count).Select(_ => new List<int>()).ToList();
         var order = Enumerable.Range(0, n).ToList();
         if (options.HeatAssignment == HeatAssignment.Random) Shuffle(order, random);
-        for (int k = 0, start = 0; k < count; k++)
-        {
-            int size = n / count + (k < n % count ? 1 : 0);
-            if (options.HeatAssignment == HeatAssignment.Serpentine)
-                for (int i = 0; i < n; i++)
-                {
-                    int row = i / count, col = i % count;
-                    if ((row % 2 == 0 ? col : count - 1 - col) == k) groups[k].Add(i);
-                }
-            else groups[k].AddRange(order.Skip(start).Take(size).Order());
-            start += size;
-        }
+        if (options.HeatAssignment == HeatAssignment.Serpentine)
+            for (int i = 0; i < n; i++)
+            {
+                int row = i / count, col = i % count;
+                groups[row % 2 == 0 ? col : count - 1 - col].Add(i);
+            }
+        else
+            for (int k = 0, start = 0; k < count; k++)
+            {
+                int size = n / count + (k < n % count ? 1 : 0);
+                groups[k].AddRange(order.Skip(start).Take(size).Order());
+                start += size;
+            }
 
         var numbers = Enumerable.Range(1, count).ToList();
         if (options.HeatOrder == HeatOrder.WorstToBest) numbers.Reverse();

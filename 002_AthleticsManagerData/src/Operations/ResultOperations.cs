@@ -32,7 +32,7 @@ public static class ResultOperations
         p.Mark = mark;
 
         // The "or" patterns bind inside the "is", so this reads as a mark given and a status among
-        // these four; clearing the mark never changes the status.
+        // these three; clearing the mark never changes the status.
         if (mark is not null && p.Status is ResultStatus.DNS or ResultStatus.DNF
             or ResultStatus.NM)
         {

@@ -91,8 +91,8 @@ namespace AthleticsManager.Data.Operations
                     foreach (var t in ep.Keys.Select(k => RoundQueries.TeamOf(d, entries[k])).OfType<long>().Distinct())
                         eventsPerTeam[t] = eventsPerTeam.TryGetValue(t, out var c) ? c + 1 : 1;
                     // Entries without a team score for no team and are left out of the sums.
-                    points.AddRange(ep.Where(kv => RoundQueries.TeamOf(d, entries[kv.Key]) is not null)
-                        .Select(kv => (teams[RoundQueries.TeamOf(d, entries[kv.Key])!.Value], kv.Value)));
+                    points.AddRange(ep.Select(kv => (Id: RoundQueries.TeamOf(d, entries[kv.Key]), kv.Value))
+                        .Where(x => x.Id is not null).Select(x => (teams[x.Id!.Value], x.Value)));
                 }
                 // A gender whose events yielded no points gets no table at all.
                 if (points.Count == 0) continue;
