@@ -159,11 +159,15 @@ public class FilesTests
     public void AutomaticBackupsFollowTheIntervalAndOpenAndClose()
     {
         var clock = new DateTime(2025, 5, 1, 10, 0, 0);
-        using var app = new TestApp(new AppSettings { Backups = { IntervalMinutes = 5 } }, now: () => clock);
+        using var app = new TestApp(new AppSettings { Backups = { IntervalMinutes = 5 }, NewCompetition = { Location = "Казань" } }, now: () => clock);
         var vm = app.Vm;
         var backups = vm.Backups!;
         BackupReason[] Reasons() { backups.Refresh(); return backups.Items.Select(b => b.Info.Reason).ToArray(); }
 
+        // A new file with only the saved defaults is not an edit: closing it leaves no copy.
+        vm.CloseCommand.Execute(null);
+        Assert.Empty(Reasons());
+        vm.OpenRecentCommand.Execute(app.Dialogs.File);
         Program(vm);
         clock = clock.AddMinutes(4);
         vm.AutoBackup();

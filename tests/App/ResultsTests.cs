@@ -162,11 +162,24 @@ public class ResultsTests
         Assert.Equal((true, false, Strings.Standings_Ties), (s.IsFinal, s.IsCombined, s.Message));
         Assert.Equal(["1 10,50 +0,5 True", "1 10,50 +0,5 True", "3 10,70 +0,5 False"], s.Rows.Select(x => $"{x.Place} {x.Result} {x.Wind} {x.Tie}"));
 
-        Setup(app, new Event { Name = "Десятиборье", Discipline = Discipline.Combined, CombinedType = CombinedEventType.DecathlonMen }, 2);
-        Marks(program.Results, "11,00", "10,50");
-        program.Select(program.SelectedRound!.RoundId, ProgramTab.Standings);
+        var (decathlon, _) = Setup(app, new Event { Name = "Десятиборье", Discipline = Discipline.Combined, CombinedType = CombinedEventType.DecathlonMen }, 2);
+        string[][] marks = [["11,00", "10,50"], ["7,00", "7,50"], ["14,00", "15,00"], ["2,00", "2,10"], ["50,00", "48,00"],
+            ["15,00", "14,50"], ["40,00", "45,00"], ["4,50", "5,00"], ["60,00", "65,00"], ["4.30,00", "4.20,00"]];
+        var rounds = app.Vm.Session!.Data.RoundsOf(decathlon).Select(r => r.Id).ToList();
+        for (var i = 0; i < rounds.Count; i++)
+        {
+            if (i > 0) program.SeedRoundCommand.Execute(program.Rounds.Single(r => r.RoundId == rounds[i]));
+            program.Select(rounds[i], ProgramTab.Results);
+            Marks(program.Results, marks[i]);
+        }
+        app.Vm.CloseCommand.Execute(null);
+        app.Vm.OpenRecentCommand.Execute(app.Dialogs.File);
+        program = app.Vm.Program!;
+        s = program.Standings;
+        program.Select(rounds[^1], ProgramTab.Standings);
         Assert.Equal((true, 10), (s.IsCombined, s.DisciplineNames.Count));
-        Assert.Equal(["1 975 10,50 (975)", "2 861 11,00 (861)"], s.CombinedRows.Select(x => $"{x.Place} {x.Total} {x.Disciplines[0]}"));
+        Assert.Equal(["1 8718 10,50 (975) 4.20,00 (812)", "2 7779 11,00 (861) 4.30,00 (745)"],
+            s.CombinedRows.Select(x => $"{x.Place} {x.Total} {x.Disciplines[0]} {x.Disciplines[9]}"));
 
         app.Vm.Session!.Run("", w =>
         {
@@ -175,10 +188,10 @@ public class ResultsTests
             w.SetCompetition(c);
         });
         Setup(app, new Event { Name = "Кросс", Discipline = Discipline.CrossCountry, Distance = 4000 }, 4);
-        Marks(program.Results, "12.01,0", "12.02,0", "12.03,0", "12.04,0");
+        Marks(program.Results, "12.01,0", "12.02,0", "12.03,0", "сош");
         program.Select(program.SelectedRound!.RoundId, ProgramTab.Standings);
         Assert.True(s.IsCross);
-        Assert.Equal([(1, 4), (2, 6)], s.CrossTeams.Select(t => (t.Place, t.Points)));
+        Assert.Equal([(1, 3)], s.CrossTeams.Select(t => (t.Place, t.Points)));
     }
 
     [Fact]

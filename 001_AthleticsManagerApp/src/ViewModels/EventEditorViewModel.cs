@@ -572,9 +572,10 @@ public sealed partial class EventEditorViewModel : EditableRow
         int heldThrough = ev is null ? 0 : d.RoundsOf(ev)
             .Where(r => d.PerformancesOf(r).Any()).Select(r => r.Number).DefaultIfEmpty(0).Max();
         // heldThrough is the highest round number that already has performances, so the list
-        // starts there and never below 1; it always ends at 5. Example: rounds 1 and 2 held gives
+        // starts there and never below 1; it always ends at 5, and is empty once more than 5 rounds
+        // (a combined event's disciplines) are held. Example: rounds 1 and 2 held gives
         // heldThrough 2 and offers 2, 3, 4, 5; nothing held offers 1 to 5.
-        RoundCounts = Enumerable.Range(Math.Max(1, heldThrough), 6 - Math.Max(1, heldThrough)).ToList();
+        RoundCounts = Enumerable.Range(Math.Max(1, heldThrough), Math.Max(0, 6 - Math.Max(1, heldThrough))).ToList();
         // A round's standard is written in the round's own kind of mark: time, points or metres.
         StandardMask = round is not null && ev is not null
             ? CompetitionStore.RoundMarkKind(ev, round) switch

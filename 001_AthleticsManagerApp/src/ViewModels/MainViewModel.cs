@@ -296,6 +296,8 @@ public sealed partial class MainViewModel : ObservableObject, IFeedback, INaviga
         Guard(() =>
         {
             var target = backup.Source;
+            // Read first: the "before restore" copy below may prune the chosen copy away.
+            var content = File.ReadAllBytes(backup.Path);
 
             // Текущее состояние файла, который сейчас откроется, тоже сохраняем.
             if (Session is { } open && SamePath(open.Path, target))
@@ -313,7 +315,7 @@ public sealed partial class MainViewModel : ObservableObject, IFeedback, INaviga
 
             // The original folder may have been removed since the backup was made.
             Directory.CreateDirectory(Path.GetDirectoryName(target));
-            File.Copy(backup.Path, target, true);
+            File.WriteAllBytes(target, content);
             OpenFile(target);
             IsBackupsOpen = false;
             Info(string.Format(CultureInfo.CurrentCulture, Strings.Backups_Restored, backup.Time));
@@ -698,6 +700,8 @@ public sealed partial class MainViewModel : ObservableObject, IFeedback, INaviga
                     defaults.ApplyTo(competition);
                     w.SetCompetition(competition);
                 });
+                // The defaults are part of creating the file, not an edit to back up on close.
+                _dirty = false;
             }
             Section = MainSection.Competition;
         });

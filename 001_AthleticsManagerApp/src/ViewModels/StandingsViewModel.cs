@@ -153,10 +153,10 @@ public sealed partial class StandingsViewModel : ObservableObject
                     OutOfCompetition = e.OutOfCompetition,
                 });
             }
-            // The finish order passed on is the standings order, so cross-country scoring depends
-            // on the lines arriving already ranked.
+            // The finish order passed on is the standings order of the runners who finished, so
+            // cross-country scoring depends on the lines arriving already ranked.
             if (IsCross && IsFinal)
-                FillCross(d, standings.Lines.Where(l => entries.ContainsKey(l.Performance.EntryId))
+                FillCross(d, standings.Lines.Where(l => l.Status == ResultStatus.OK && entries.ContainsKey(l.Performance.EntryId))
                                   .Select(l => entries[l.Performance.EntryId]).ToList());
             // The ties message is set last so it replaces the cleared message only when the
             // standing was computed without a rule violation.
