@@ -30,7 +30,6 @@ public partial class App : Application
             .CreateLogger();
         var settings = AppSettings.Load(paths.SettingsFile);
         var version = typeof(App).Assembly.GetName().Version ?? new Version(1, 0, 0);
-        Log.Information("Запуск {Version}, сервер {Server}", version, settings.EffectiveServerUrl);
 
         // Server certificates the system does not trust pass only when their chain ends in an
         // embedded root; a hung server fails after the timeout (Server_Timeout).

@@ -10,7 +10,7 @@ namespace AthleticsManager.Tests.App;
 /// <summary>The program as its start composes it, in a temp home, with a new competition file open.</summary>
 public sealed class TestApp : IDisposable
 {
-    public TestApp(AppSettings? settings = null, bool open = true, Func<DateTime>? now = null)
+    public TestApp(AppSettings? settings = null, Func<DateTime>? now = null)
     {
         Paths = new AppPaths(Directory.CreateTempSubdirectory("am-app-").FullName);
         Dialogs = new FakeDialogs { File = Path.Combine(Paths.Home, "meet.amc") };
@@ -19,7 +19,7 @@ public sealed class TestApp : IDisposable
         Vm = new MainViewModel(Dialogs, updates, new LicenseDocument { KeyId = "K", Type = KeyType.Perpetual },
             () => { }, Settings, Paths.SettingsFile, null, new ProtocolLibrary(Paths.ProtocolTemplatesFile),
             new BackupService(Paths.BackupDirectory), now, new EventAliasLibrary(Paths.EventAliasesFile));
-        if (open) Vm.NewCommand.Execute(null);
+        Vm.NewCommand.Execute(null);
     }
 
     public AppPaths Paths { get; }

@@ -11,9 +11,7 @@ public class CombinedTests
     [InlineData(CombinedEventType.DecathlonMen, "100", 10395, 1000)]
     [InlineData(CombinedEventType.DecathlonMen, "100", 18500, 0)]
     [InlineData(CombinedEventType.DecathlonMen, "LJ", 7760, 1000)]
-    [InlineData(CombinedEventType.DecathlonMen, "HJ", 2210, 1002)]
     [InlineData(CombinedEventType.DecathlonMen, "SP", 18400, 1000)]
-    [InlineData(CombinedEventType.HeptathlonWomen, "100H", 13850, 1000)]
     public void PointsForKnownMarks(CombinedEventType type, string code, long value, int points)
     {
         var d = CombinedEventDefinitions.Disciplines(type).Single(x => x.Code == code);

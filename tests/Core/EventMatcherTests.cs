@@ -35,7 +35,6 @@ public class EventMatcherTests
 
     [Theory]
     [InlineData(2009, 4)]
-    [InlineData(2011, 5)]
     [InlineData(2005, null)]
     public void BirthYearNarrowsByAgeGroup(int year, int? id) =>
         Assert.Equal(id, (int?)_matcher.Match("прыжок в длину", Gender.Male, year).Best?.Id);

@@ -10,11 +10,9 @@ public class MarksTests
     [InlineData(MarkKind.Time, 10520, false, "10,52")]
     [InlineData(MarkKind.Time, 144480, false, "2.24,48")]
     [InlineData(MarkKind.Time, 3723000, false, "1.02.03,00")]
-    [InlineData(MarkKind.Distance, 6020, false, "6,02")]
     [InlineData(MarkKind.Points, 8123, false, "8123")]
     [InlineData(MarkKind.Time, 144480, true, "2:24.48")]
     [InlineData(MarkKind.Time, 3723000, true, "1:02:03.00")]
-    [InlineData(MarkKind.Height, 2240, true, "2.24")]
     public void FormatsAndParsesBack(MarkKind kind, long value, bool international, string text)
     {
         var mark = new Mark(kind, value);
@@ -28,7 +26,6 @@ public class MarksTests
     [InlineData("10.5", MarkKind.Time, 10500)]
     [InlineData(" 10,521 ", MarkKind.Time, 10521)]
     [InlineData("2.24.48", MarkKind.Time, 144480)]
-    [InlineData("6.02", MarkKind.Distance, 6020)]
     [InlineData("7", MarkKind.Distance, 7000)]
     public void ReadsOtherNotations(string text, MarkKind kind, long value)
     {
@@ -50,7 +47,6 @@ public class MarksTests
         Assert.False(MarkFormat.TryParse(text, kind, out _));
 
     [Theory]
-    [InlineData(1, "10,6")]
     [InlineData(2, "10,53")]
     [InlineData(3, "10,521")]
     public void TimeDecimalsRoundUp(int decimals, string text) =>

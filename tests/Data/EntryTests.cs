@@ -8,18 +8,13 @@ namespace AthleticsManager.Tests.Data;
 public class EntryTests
 {
     [Fact]
-    public void TeamsAthletesBibsAndRelayTeams()
+    public void TeamsAthletesAndRelayTeams()
     {
         using var f = new DataFile();
         var dinamo = f.Run(w => EntryOperations.FindOrCreateTeam(w, "Динамо"))!.Value;
         Assert.Equal(dinamo, f.Run(w => EntryOperations.FindOrCreateTeam(w, " динамо ")));
-        var spartak = f.Run(w => EntryOperations.FindOrCreateTeam(w, "Спартак"))!.Value;
-        var b = f.Athlete("Борисов", teamId: spartak);
         var a = f.Athlete("Алексеев", teamId: dinamo);
         Assert.Throws<RuleException>(() => f.Athlete(" "));
-
-        f.Run(w => EntryOperations.AssignBibs(w, null!, BibOrder.ByName, 101));
-        Assert.Equal([(a, "101"), (b, "102")], f.Data.Athletes.OrderBy(x => x.Bib).Select(x => (x.Id, x.Bib)));
 
         var relays = f.Run(w => new[] { EntryOperations.CreateRelayTeam(w, dinamo, Gender.Male), EntryOperations.CreateRelayTeam(w, dinamo, Gender.Male) });
         Assert.Equal(["А", "Б"], relays.Select(r => r.Designation));

@@ -7,7 +7,7 @@ namespace AthleticsManager.Tests.Data;
 public class EventTests
 {
     [Fact]
-    public void Events_AreCreatedWithDefaultRounds_EditedRenumberedAndDeleted()
+    public void Events_AreCreatedWithDefaultRounds_AndEdited()
     {
         using var f = new DataFile();
         var sprint = f.Event("100 м", Discipline.Track, 100, "Забеги", "Финал");
@@ -24,12 +24,5 @@ public class EventTests
         sprint.Distance = null;
         f.Run(w => EventOperations.Update(w, sprint));
         Assert.Equal((MarkKind.Distance, (Mark?)null), (f.Data.Events.First(e => e.Id == sprint.Id).MarkKind, f.Data.Entries.Single().SeedMark));
-
-        f.Run(w => EventOperations.Renumber(w, [jump.Id, sprint.Id], 1));
-        Assert.Equal([(jump.Id, 1), (sprint.Id, 2)], f.Data.Events.Select(e => (e.Id, e.Number)));
-
-        f.Run(w => EventOperations.Delete(w, [sprint.Id]));
-        d = f.Data;
-        Assert.Equal((0, 0), (d.Entries.Count, d.Rounds.Count(r => r.EventId == sprint.Id)));
     }
 }

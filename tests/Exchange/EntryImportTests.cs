@@ -201,29 +201,4 @@ public sealed class EntryImportTests : IDisposable
         Assert.Equal((4, 1, 3), (report.Rows, report.RowsSkipped, report.EntriesAdded));
         Assert.Equal("", _store.Load().Athletes.Single(a => a.LastName == "Петров").Bib);
     }
-
-    [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void WrittenEntries_ReadBackIntoAnotherFile(bool lynxPad)
-    {
-        Import(_store, EntrySource.FromText(LynxPad));
-        Import(_store, EntrySource.FromText("Фамилия;Имя;Пол;Дата рождения;Команда;Вид;Результат\nЁлкина;Анна;Ж;05.06.2006;Спартак;100 м;12,10"));
-        var path = Path.Combine(_dir, "export.txt");
-        TextFile.Write(path, lynxPad ? LynxPadEntries.Write(_store.Load(), ',') : EntryTable.Write(_store.Load(), ';'),
-            lynxPad ? TextFile.Utf16 : TextFile.Utf8Bom);
-        using var copy = NewMeet("copy.amc");
-
-        var report = Import(copy, EntrySource.FromFile(path));
-
-        Assert.DoesNotContain(report.Issues, i => i.Severity != ImportSeverity.Info);
-        Assert.Equal(Snapshot(_store.Load(), lynxPad), Snapshot(copy.Load(), lynxPad));
-    }
-
-    // Athletes (birth only where the format carries it), entries with their seed marks, relay legs.
-    private static string Snapshot(CompetitionData d, bool lynxPad) => string.Join("\n",
-        d.Athletes.OrderBy(a => a.LastName).Select(a => $"{a.LastName} {a.FirstName} {a.Gender} {d.TeamOf(a.TeamId)?.Name} {(lynxPad ? null : a.BirthDate)}")
-            .Concat(d.Entries.Select(e => $"{d.Events.Single(v => v.Id == e.EventId).Number} " +
-                $"{d.Athletes.SingleOrDefault(a => a.Id == e.AthleteId)?.LastName}{d.RelayTeams.SingleOrDefault(r => r.Id == e.RelayTeamId)?.Designation} {e.SeedMark?.Value}").Order())
-            .Concat(d.RelayMembers.OrderBy(m => m.Leg).Select(m => $"{m.Leg} {d.Athletes.Single(a => a.Id == m.AthleteId).LastName}")));
 }

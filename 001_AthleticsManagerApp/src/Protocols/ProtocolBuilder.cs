@@ -420,7 +420,7 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
         if (RoundQueries.IsCombined(ev)) { Combined(report, t, ev, rounds); return; }
         var overall = OverallLines(ev, rounds);
         var last = rounds[^1];
-        // LastRounds shows only the final round. Otherwise every round that has performances gets
+        // FinalOnly shows only the final round. Otherwise every round that has performances gets
         // its own result column; with none, the last round stands alone.
         var stages = t.Rounds == RoundsLayout.FinalOnly
             ? new List<Round>(1) { last }

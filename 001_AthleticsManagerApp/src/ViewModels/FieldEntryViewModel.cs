@@ -187,7 +187,7 @@ public sealed partial class FieldEntryViewModel : ObservableObject
 
     /// <summary>
     /// Wraps round the order starting after the current performance, so the list continues from the
-    /// top of the next pass. Only OK and DidNotStart entries are shown, at most three.
+    /// top of the next pass. Only OK and DNS entries are shown, at most three.
     /// </summary>
     private IEnumerable<string> UpcomingNames(CompetitionData d, Round round,
         IReadOnlyList<Performance> ordered, Performance current)

@@ -70,7 +70,7 @@ public sealed class ImportIssueVm
         Line = issue.Line;
         Severity = issue.Severity;
         Text = Texts.ImportIssue(issue);
-        // Any severity other than Critical or Warning reads as nothing lost.
+        // Any severity other than Error or Warning reads as nothing lost.
         SeverityText = issue.Severity switch
         {
             ImportSeverity.Error => Strings.Import_Skipped,

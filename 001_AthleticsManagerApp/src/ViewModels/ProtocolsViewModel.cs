@@ -517,9 +517,9 @@ public sealed partial class ProtocolsViewModel : ObservableObject
         var rounds = Data.RoundsOf(e).Select(r => (Round: r, State: RoundQueries.State(Data, r))).ToList();
         bool done = rounds.Count > 0 && rounds.All(s => s.State == RoundState.Finished);
         // With one round the status is that round's own. With several, it is the name and state of
-        // the last round that has left Pending, falling back to the first round's state. For
-        // example, with rounds Heats Completed and Final Pending, the text is "Heats: " followed
-        // by the Completed label.
+        // the last round that has left NotSeeded, falling back to the first round's state. For
+        // example, with rounds Heats Finished and Final NotSeeded, the text is "Heats: " followed
+        // by the Finished label.
         string info = done
             ? Texts.Enum(RoundState.Finished)
             : rounds.Count == 0 ? Texts.Enum(RoundState.NotSeeded)

@@ -297,7 +297,7 @@ public sealed partial class ResultsViewModel : ObservableObject
 
             if (Kind == ResultKind.Track && heats > 0)
             {
-                // With mirror-lane seeding the number going through is the next round's lanes
+                // With standard lane assignment the number going through is the next round's lanes
                 // times its heats, with at least one heat; for example 8 lanes and 2 heats give
                 // 16. Otherwise the current rule's total across this round's heats is used.
                 var into = next.Seeding.LaneAssignment == LaneAssignment.Standard

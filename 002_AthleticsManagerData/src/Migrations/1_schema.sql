@@ -30,7 +30,6 @@ CREATE TABLE athlete (
     region      TEXT DEFAULT '',
     note        TEXT DEFAULT ''
 );
-CREATE INDEX athlete_team ON athlete (team_id);
 
 CREATE TABLE relay_team (
     id          INTEGER PRIMARY KEY,
@@ -39,7 +38,6 @@ CREATE TABLE relay_team (
     gender      TEXT NOT NULL DEFAULT 'M',
     bib         TEXT DEFAULT ''
 );
-CREATE INDEX relay_team_team ON relay_team (team_id);
 
 CREATE TABLE event (
     id            INTEGER PRIMARY KEY,
@@ -67,7 +65,6 @@ CREATE TABLE record (
     mark     INTEGER,
     holder   TEXT DEFAULT ''
 );
-CREATE INDEX record_event ON record (event_id);
 
 CREATE TABLE round (
     id                  INTEGER PRIMARY KEY,
@@ -91,7 +88,6 @@ CREATE TABLE round (
     qualifying_standard INTEGER,
     weather             TEXT DEFAULT ''
 );
-CREATE INDEX round_event ON round (event_id);
 
 CREATE TABLE entry (
     id                 INTEGER PRIMARY KEY,
@@ -104,9 +100,6 @@ CREATE TABLE entry (
     out_of_competition INTEGER NOT NULL DEFAULT 0,
     sports_rank        TEXT DEFAULT ''
 );
-CREATE INDEX entry_event ON entry (event_id);
-CREATE INDEX entry_athlete ON entry (athlete_id);
-CREATE INDEX entry_relay_team ON entry (relay_team_id);
 
 CREATE TABLE relay_member (
     entry_id   INTEGER NOT NULL REFERENCES entry (id) ON DELETE CASCADE,
@@ -114,7 +107,6 @@ CREATE TABLE relay_member (
     athlete_id INTEGER NOT NULL REFERENCES athlete (id) ON DELETE CASCADE,
     PRIMARY KEY (entry_id, leg)
 );
-CREATE INDEX relay_member_athlete ON relay_member (athlete_id);
 
 CREATE TABLE heat (
     id       INTEGER PRIMARY KEY,
@@ -122,7 +114,6 @@ CREATE TABLE heat (
     number   INTEGER NOT NULL,
     wind     INTEGER
 );
-CREATE INDEX heat_round ON heat (round_id);
 
 CREATE TABLE performance (
     id                  INTEGER PRIMARY KEY,
@@ -138,9 +129,6 @@ CREATE TABLE performance (
     heat_place_override INTEGER,
     place_override      INTEGER
 );
-CREATE INDEX performance_round ON performance (round_id);
-CREATE INDEX performance_entry ON performance (entry_id);
-CREATE INDEX performance_heat ON performance (heat_id);
 
 CREATE TABLE attempt (
     performance_id INTEGER NOT NULL REFERENCES performance (id) ON DELETE CASCADE,
@@ -178,7 +166,6 @@ CREATE TABLE undo_step (
     action_id INTEGER NOT NULL REFERENCES undo_action (id) ON DELETE CASCADE,
     sql       TEXT NOT NULL
 );
-CREATE INDEX undo_step_action ON undo_step (action_id);
 
 CREATE TABLE undo_state (
     id        INTEGER PRIMARY KEY,

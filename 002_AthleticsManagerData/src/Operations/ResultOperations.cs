@@ -99,7 +99,7 @@ public static class ResultOperations
     /// One attempt in a field event's list, set in place at its index. Gaps before it are
     /// filled with passes; empty trailing attempts are dropped, and when an attempt is
     /// cleared, trailing no-mark attempts go with it. Any attempt left clears the mark and
-    /// puts a DNS, NM or NH status back to valid.
+    /// puts a DNS or NM status back to OK.
     /// </summary>
     public static void SetAttempt(
         StoreWriter w, long performanceId, int index, HorizontalAttempt? attempt)
@@ -144,7 +144,7 @@ public static class ResultOperations
     /// The set of results at one height. The attempts at that height replace any held
     /// before; <c>null</c> or empty removes the height from the performance. The series
     /// is checked as a whole and kept lowest first. Any height left clears the mark and
-    /// puts a DNS, NM or NH status back to valid.
+    /// puts a DNS or NM status back to OK.
     /// </summary>
     public static void SetHeightAttempts(
         StoreWriter w, long performanceId, Mark height, string? attempts)

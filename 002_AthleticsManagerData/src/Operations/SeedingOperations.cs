@@ -137,7 +137,7 @@ public static class SeedingOperations
         if (heat.RoundId != roundId)
             throw new ArgumentException("Забег из другого круга.", nameof(heatId));
 
-        // При распределении по порядку номер дорожки не может превышать их число;
+        // При распределении по таблице дорожек (Standard) номер дорожки не может превышать их число;
         // в остальных случаях верхней границы нет.
         var maximum = round.Seeding.LaneAssignment == LaneAssignment.Standard
             ? round.Seeding.Lanes

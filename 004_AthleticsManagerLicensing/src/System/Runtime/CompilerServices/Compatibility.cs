@@ -76,18 +76,25 @@ namespace System.Runtime.CompilerServices
         }
     }
 
-    /// <summary>Нужен компилятору для <c>init</c>-сеттеров.</summary>
+    /// <summary>
+    /// The compiler needs this type for init accessors; it looks it up by full name only, so the
+    /// type has no members.
+    /// </summary>
     internal static class IsExternalInit
     {
     }
 
-    /// <summary>Нужен компилятору для <c>required</c>-членов.</summary>
+    /// <summary>
+    /// The compiler emits this attribute on the constructors of types with required members; it
+    /// needs only the constructor that takes the feature name.
+    /// </summary>
     [AttributeUsageAttribute(AttributeTargets.All, AllowMultiple = true, Inherited = false)]
-    internal sealed class CompilerFeatureRequiredAttribute(string featureName) : Attribute
+    [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
+    internal sealed class CompilerFeatureRequiredAttribute : Attribute
     {
-        public string FeatureName { get; } = featureName;
-
-        public bool IsOptional { get; init; }
+        public CompilerFeatureRequiredAttribute(string featureName)
+        {
+        }
     }
 }
 
