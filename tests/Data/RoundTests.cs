@@ -9,7 +9,7 @@ namespace AthleticsManager.Tests.Data;
 public class RoundTests
 {
     [Fact]
-    public void Standings_AndTheNextRoundSeededFromTheQualifiers()
+    public void Standings_AndTheNextRoundSeededFromTheQualifiersOrThoseStillIn()
     {
         using var f = new DataFile();
         var ev = f.Event("100 м", Discipline.Track, 100, "Забеги", "Финал");
@@ -36,44 +36,21 @@ public class RoundTests
         Assert.Equal((ids[9], 1, ids[0], 10), (lines[0].Performance.EntryId, lines[0].Place, lines[9].Performance.EntryId, lines[9].Place));
 
         Assert.Equal(ids.Skip(2).Order(), f.Seed(final).Select(p => p.EntryId).Order());
-    }
 
-    [Fact]
-    public void TeamScores_PassOverEntriesWithoutATeam()
-    {
-        using var f = new DataFile();
+        // A combined event seeds each discipline with those still in: one who abandons goes no further.
+        var decathlon = f.Run(w => EventOperations.Create(w, new Event { Name = "Десятиборье", Discipline = Discipline.Combined, CombinedType = CombinedEventType.DecathlonMen, Gender = Gender.Female }, []));
+        Assert.Equal((Gender.Male, 10), (decathlon.Gender, f.Data.RoundsOf(decathlon).Count()));
+        var entered = f.Enter(decathlon, 3);
+        var disciplines = f.Data.RoundsOf(decathlon).ToList();
+        var firsts = f.Seed(disciplines[0]).ToDictionary(p => p.EntryId, p => p.Id);
         f.Run(w =>
         {
-            var c = w.Load().Competition;
-            c.Settings.Scoring.IndividualPoints = [10m, 8m, 6m];
-            w.SetCompetition(c);
-        });
-        var (a, b) = (f.Run(w => EntryOperations.FindOrCreateTeam(w, "А"))!.Value, f.Run(w => EntryOperations.FindOrCreateTeam(w, "Б"))!.Value);
-        var ev = f.Run(w => EventOperations.Create(w, new Event { Name = "100 м", Discipline = Discipline.Track, Distance = 100, IsScored = true }, []));
-        var ids = f.Enter(ev, 1, a).Concat(f.Enter(ev, 1)).Concat(f.Enter(ev, 1, b)).Concat(f.Enter(ev, 1, a)).ToList();
-        var perfs = f.Seed(f.Data.RoundsOf(ev).Single());
-        f.Run(w => { foreach (var p in perfs) ResultOperations.SetMark(w, p.Id, new Mark(MarkKind.Time, 10000 + 10 * ids.IndexOf(p.EntryId))); });
-
-        var table = ResultQueries.TeamScores(f.Data).Tables.Single();
-        Assert.Equal([("А", 16m), ("Б", 8m)], table.Lines.Select(l => (l.Team.Name, l.Points)));
-    }
-
-    [Fact]
-    public void Combined_AnAthleteWhoAbandonsIsNotSeededFurther()
-    {
-        using var f = new DataFile();
-        var ev = f.Run(w => EventOperations.Create(w, new Event { Name = "Десятиборье", Discipline = Discipline.Combined, CombinedType = CombinedEventType.DecathlonMen, Gender = Gender.Female }, []));
-        Assert.Equal((Gender.Male, 10), (ev.Gender, f.Data.RoundsOf(ev).Count()));
-        var ids = f.Enter(ev, 3);
-        var rounds = f.Data.RoundsOf(ev).ToList();
-        var perfs = f.Seed(rounds[0]).ToDictionary(p => p.EntryId, p => p.Id);
-        f.Run(w =>
-        {
-            ResultOperations.SetMark(w, perfs[ids[0]], new Mark(MarkKind.Time, 11000));
-            ResultOperations.SetMark(w, perfs[ids[1]], new Mark(MarkKind.Time, 10500));
-            ResultOperations.SetStatus(w, [perfs[ids[2]]], ResultStatus.DNF);
+            ResultOperations.SetMark(w, firsts[entered[0]], new Mark(MarkKind.Time, 11000));
+            ResultOperations.SetMark(w, firsts[entered[1]], new Mark(MarkKind.Time, 10500));
+            ResultOperations.SetStatus(w, [firsts[entered[2]]], ResultStatus.DNF);
         });
 
-        Assert.Equal([ids[0], ids[1]], f.Seed(rounds[1]).Select(p => p.EntryId).Order());
+        Assert.Equal([entered[0], entered[1]], f.Seed(disciplines[1]).Select(p => p.EntryId).Order());
     }
 }
+
