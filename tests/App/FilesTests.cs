@@ -144,8 +144,9 @@ public class FilesTests
         Assert.Equal([0xEF, 0xBB, 0xBF], File.ReadAllBytes(table)[..3]);
         var source = EntrySource.FromFile(table);
         Assert.Equal(1, source.HeaderLine);
-        Assert.Equal([("Иванов", "10.52"), ("Петрова", "12.10")],
-            source.Parse().Records.Select(r => (r.Athlete!.LastName, r.SeedMark)));
+        // The event is read back by its name, not by its number in this file.
+        Assert.Equal([("Иванов", "10.52", "100 м", false), ("Петрова", "12.10", "100 м", false)],
+            source.Parse().Records.Select(r => (r.Athlete!.LastName, r.SeedMark, r.Event, r.EventIsNumber)));
 
         var lynx = app.Dialogs.File = Path.Combine(app.Paths.Home, "lynx.txt");
         vm.ExportLynxPadCommand.Execute(null);

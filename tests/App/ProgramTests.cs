@@ -128,6 +128,9 @@ public class ProgramTests
         using var app = new TestApp();
         var p = app.Vm.Program!;
         var e = AddEvent(app, "Прыжок в длину", Discipline.LongJump);
+        // Made a long jump, the new event's round takes a jump's defaults: 6 attempts, 12 places.
+        var added = app.Vm.Session!.Data.Rounds.Single();
+        Assert.Equal((6, 12), (added.Attempts, added.Seeding.Lanes));
         e.Gender = Gender.Female;
         e.RoundCount = 2;
         Assert.Equal(["Квалификация", "Финал"], e.RoundRows.Select(r => r.Name));

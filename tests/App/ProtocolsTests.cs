@@ -1,6 +1,7 @@
 using System.Text.RegularExpressions;
 using AthleticsManager.App.Resources;
 using AthleticsManager.App.ViewModels;
+using AthleticsManager.Core.Field;
 using AthleticsManager.Core.Marks;
 using AthleticsManager.Core.Model;
 using AthleticsManager.Data.Operations;
@@ -13,7 +14,7 @@ namespace AthleticsManager.Tests.App;
 
 public class ProtocolsTests
 {
-    /// <summary>A seeded 100 m final with Иванов 10,52 and Петров 10,61 (finished), and a long jump seeded only.</summary>
+    /// <summary>A seeded 100 m final with Иванов 10,52 and Петров 10,61 (finished), and a long jump with one jump of 7,05 (+1,1).</summary>
     private static ProtocolsViewModel Meet(TestApp app)
     {
         app.Vm.Session!.Run("Подготовка", w =>
@@ -35,6 +36,8 @@ public class ProtocolsTests
             var d = w.Load();
             foreach (var p in d.PerformancesOf(d.RoundsOf(run).Single()))
                 ResultOperations.SetMark(w, p.Id, new Mark(MarkKind.Time, d.Entries.Single(e => e.Id == p.EntryId).AthleteId == ids[0] ? 10520 : 10610));
+            var jumper = d.PerformancesOf(d.RoundsOf(jump).Single()).First();
+            ResultOperations.SetAttempt(w, jumper.Id, 0, HorizontalAttempt.Valid(new Mark(MarkKind.Distance, 7050), 1.1m));
         });
         return app.Vm.Protocols!;
     }
@@ -137,7 +140,7 @@ public class ProtocolsTests
         foreach (var id in new[] { "start", "results-all" })
         {
             vm.SelectedTemplate = vm.Templates.Single(t => t.Id == id);
-            vm.Items[0].IsChecked = true;
+            vm.CheckAllCommand.Execute(null);
             var path = app.Dialogs.File = Path.Combine(app.Paths.Home, id + "." + ext);
             var command = ext switch { "pdf" => vm.ExportPdfCommand, "rtf" => vm.ExportRtfCommand, "xlsx" => vm.ExportXlsxCommand, _ => vm.ExportHtmlCommand };
             command.Execute(null);
@@ -145,7 +148,9 @@ public class ProtocolsTests
             var text = Read(path, ext);
             Assert.Contains("Иванов", text);
             Assert.Contains("Петров", text);
-            if (id != "start") Assert.Contains("10,52", text);
+            if (id == "start") continue;
+            Assert.Contains("10,52", text);
+            Assert.Contains("+1,1", text);
         }
         Assert.Empty(app.Dialogs.Errors);
     }

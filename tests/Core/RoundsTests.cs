@@ -63,6 +63,19 @@ public class RoundsTests
     }
 
     [Fact]
+    public void AllWhoMeetTheStandardGoThroughAndTheBestFillUpToByMark()
+    {
+        Performance[] ps = [Run(1, 10.0), Run(2, 10.3), Run(3, 10.4), Run(4, 10.5, 2), Run(5, 10.2, 2)];
+        var round = new Round { Advancement = new AdvancementRule { ByMark = 4 }, QualifyingStandard = Mark.Seconds(10.3) };
+        var s = Calc(round, ps);
+        Assert.Equal(new long[] { 1, 5, 2, 3 }, s.QualifiedEntryIds);
+        Assert.Equal([Qualification.ByPlace, Qualification.ByMark], s.Lines.Where(l => l.Performance.Id is 2 or 3).Select(l => l.Qualification));
+
+        round.Advancement = new AdvancementRule { ByMark = 2 };
+        Assert.Equal(new long[] { 1, 5, 2 }, Calc(round, ps).QualifiedEntryIds);
+    }
+
+    [Fact]
     public void TieAtTheLastSpotIsReportedNotGuessed()
     {
         var round = new Round { Advancement = new AdvancementRule { ByPlace = 1, ByMark = 1 } };

@@ -32,20 +32,24 @@ public class EntryTests
     }
 
     [Fact]
-    public void Enter_SkipsWithAReason_AndAWithdrawalIsRefusedOnceAResultExists()
+    public void Enter_SkipsWithAReason_AndAWithdrawalOrGenderChangeIsRefusedOnceAResultExists()
     {
         using var f = new DataFile();
         var ev = f.Event("100 м", Discipline.Track, 100);
+        var other = f.Event("200 м", Discipline.Track, 200);
         var man = f.Athlete("Иванов");
         var woman = f.Athlete("Петрова", Gender.Female);
+        f.Run(w => EntryOperations.Enter(w, other.Id, [man]));
         var r = f.Run(w => EntryOperations.Enter(w, ev.Id, [man, woman, man]));
         Assert.Equal((1, woman, RuleCode.GenderMismatch), (r.Done, r.Skipped.Single().Id, r.Skipped.Single().Reason.Code));
 
-        var entry = f.Data.Entries.Single();
+        var entry = f.Data.EntriesOf(ev).Single();
         var p = f.Seed(f.Data.RoundsOf(ev).Single()).Single();
         f.Run(w => ResultOperations.SetMark(w, p.Id, new Mark(MarkKind.Time, 10500)));
         var u = f.Run(w => EntryOperations.Unenter(w, [entry.Id]));
         Assert.Equal((0, RuleCode.CannotUnenterSeeded), (u.Done, u.Skipped.Single().Reason.Code));
-        Assert.Single(f.Data.Entries);
+        // A change of gender that the seeded entry refuses leaves his other entry in place too.
+        var g = f.Run(w => EntryOperations.UpdateAthletes(w, [man], a => a.Gender = Gender.Female));
+        Assert.Equal((0, 2), (g.Done, f.Data.Entries.Count));
     }
 }

@@ -37,7 +37,7 @@ public class RoundTests
 
         Assert.Equal(ids.Skip(2).Order(), f.Seed(final).Select(p => p.EntryId).Order());
 
-        // A combined event seeds each discipline with those still in: one who abandons goes no further.
+        // A combined event seeds each discipline with those still in: one who did not start goes no further.
         var decathlon = f.Run(w => EventOperations.Create(w, new Event { Name = "Десятиборье", Discipline = Discipline.Combined, CombinedType = CombinedEventType.DecathlonMen, Gender = Gender.Female }, []));
         Assert.Equal((Gender.Male, 10), (decathlon.Gender, f.Data.RoundsOf(decathlon).Count()));
         var entered = f.Enter(decathlon, 3);
@@ -47,7 +47,7 @@ public class RoundTests
         {
             ResultOperations.SetMark(w, firsts[entered[0]], new Mark(MarkKind.Time, 11000));
             ResultOperations.SetMark(w, firsts[entered[1]], new Mark(MarkKind.Time, 10500));
-            ResultOperations.SetStatus(w, [firsts[entered[2]]], ResultStatus.DNF);
+            ResultOperations.SetStatus(w, [firsts[entered[2]]], ResultStatus.DNS);
         });
 
         Assert.Equal([entered[0], entered[1]], f.Seed(disciplines[1]).Select(p => p.EntryId).Order());

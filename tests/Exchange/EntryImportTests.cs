@@ -183,22 +183,24 @@ public sealed class EntryImportTests : IDisposable
     }
 
     [Fact]
-    public void Report_NamesBadBirthTakenBibAndUnknownEvent()
+    public void Report_NamesBadBirthTakenBibUnknownEventAndMissingLastName()
     {
         var source = EntrySource.FromText("Номер;Фамилия;Имя;Пол;Дата рождения;Вид\n" +
                                           "7;Иванов;Иван;М;12.03.2005;100 м\n" +
                                           "7;Петров;Пётр;М;2005;100 м\n" +
                                           ";Сидоров;Олег;М;31.02.2005;100 м\n" +
-                                          ";Кузнецов;Ян;М;2005;Метание тапка\n");
+                                          ";Кузнецов;Ян;М;2005;Метание тапка\n" +
+                                          ";;Олег;М;2005;100 м\n");
 
         var report = Import(_store, source);
 
         Assert.Equal([(3, ImportSeverity.Warning, ImportIssueCode.BibTaken), (4, ImportSeverity.Warning, ImportIssueCode.BadBirth),
-            (5, ImportSeverity.Error, ImportIssueCode.EventNotFound)], report.Issues.Select(i => (i.Line, i.Severity, i.Code)));
+            (5, ImportSeverity.Error, ImportIssueCode.EventNotFound), (6, ImportSeverity.Error, ImportIssueCode.NameMissing)],
+            report.Issues.Select(i => (i.Line, i.Severity, i.Code)));
         Assert.Equal(["7", "Иванов Иван"], report.Issues[0].Args);
         Assert.Equal("31.02.2005", report.Issues[1].Args[0]);
         Assert.Equal("Метание тапка", report.Issues[2].Args[0]);
-        Assert.Equal((4, 1, 3), (report.Rows, report.RowsSkipped, report.EntriesAdded));
+        Assert.Equal((5, 2, 3), (report.Rows, report.RowsSkipped, report.EntriesAdded));
         Assert.Equal("", _store.Load().Athletes.Single(a => a.LastName == "Петров").Bib);
     }
 }

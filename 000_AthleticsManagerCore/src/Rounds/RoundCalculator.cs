@@ -12,9 +12,9 @@ public static class RoundCalculator
     /// <summary>
     /// Standings of <paramref name="round"/>. Lines with a status come after all marks, without
     /// a place; equal marks share a place, which place overrides may split. When
-    /// <paramref name="advancing"/>, the first <c>ByPlace</c> of each heat go through (Q), then
-    /// the next <c>ByMark</c> best (q); <paramref name="ineligible"/> entries keep their rank
-    /// but take no spot.
+    /// <paramref name="advancing"/>, the first <c>ByPlace</c> of each heat and all who meet the
+    /// qualifying standard go through (Q), then the next best up to <c>ByMark</c> (q);
+    /// <paramref name="ineligible"/> entries keep their rank but take no spot.
     /// </summary>
     /// <exception cref="FormatException">A height series cannot be read.</exception>
     public static RoundStandings Calculate(Event ev, Round round, IReadOnlyList<Heat> heats,
@@ -66,8 +66,13 @@ public static class RoundCalculator
             foreach (var heat in byHeat)
                 Cut(heat.Where(w => !ineligible(w.Line.Performance.EntryId)).OrderBy(w => w.Line.HeatPlace).ToList(),
                     round.Advancement.ByPlace, w => w.Line.HeatPlace!.Value, q, tied);
+            // Everyone who meets the qualifying standard goes through too (Q); the by-mark spots
+            // then fill up to ByMark.
+            var met = ranked.Where(w => round.QualifyingStandard is { } standard && !ineligible(w.Line.Performance.EntryId)
+                && !q.Contains(w) && !tied.Contains(w) && !standard.IsBetterThan(w.Line.Mark!.Value)).ToList();
+            q.AddRange(met);
             Cut(ranked.Where(w => !ineligible(w.Line.Performance.EntryId) && !q.Contains(w) && !tied.Contains(w)).ToList(),
-                round.Advancement.ByMark, w => w.Line.Place!.Value, qq, tied);
+                Math.Max(0, round.Advancement.ByMark - met.Count), w => w.Line.Place!.Value, qq, tied);
             foreach (var w in q) w.Line.Qualification = Qualification.ByPlace;
             foreach (var w in qq) w.Line.Qualification = Qualification.ByMark;
         }

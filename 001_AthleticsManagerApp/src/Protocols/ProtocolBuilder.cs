@@ -319,8 +319,10 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
         var distance = round.CombinedDiscipline is { } c
             ? int.TryParse(new string(c.TakeWhile(char.IsDigit).ToArray()), out var n) ? n : 0
             : ev.Distance ?? 0;
-        // Wind counts for runs (hurdles included) of 1–200 m that are not relays.
-        return discipline == Discipline.Track && !ev.IsRelay && distance is > 0 and <= 200;
+        // Wind counts for runs (hurdles included) of 1–200 m that are not relays, and for the
+        // long and triple jump.
+        return discipline == Discipline.Track && !ev.IsRelay && distance is > 0 and <= 200
+               || discipline is Discipline.LongJump or Discipline.TripleJump;
     }
 
     private RoundStandings? SafeStandings(Round round)

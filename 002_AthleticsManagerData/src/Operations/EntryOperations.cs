@@ -81,19 +81,18 @@ namespace AthleticsManager.Data.Operations
                 // unknown nonzero id fails here.
                 var old = d.Athletes.First(x => x.Id == a.Id);
                 if (old.Gender != a.Gender)
-                    foreach (var entry in d.Entries.Where(e => e.AthleteId == a.Id))
-                    {
-                        var ev = d.Events.First(e => e.Id == entry.EventId);
-                        // The unenter check runs before any deletion for this entry; a blocked
-                        // entry throws RuleException mid-loop, so earlier mismatched entries of
-                        // this athlete may already be deleted while the athlete itself is not
-                        // updated.
-                        if (ev.Gender != Gender.Mixed && ev.Gender != a.Gender
-                            && CompetitionRules.CanUnenter(entry, d.Performances) is { } v)
+                {
+                    var wrong = d.Entries.Where(e => e.AthleteId == a.Id)
+                        .Where(e => d.Events.First(x => x.Id == e.EventId) is var ev && ev.Gender != Gender.Mixed && ev.Gender != a.Gender)
+                        .ToList();
+                    // Every mismatched entry is checked before any is deleted, so a blocked one
+                    // leaves the athlete and all of his entries as they were.
+                    foreach (var entry in wrong)
+                        if (CompetitionRules.CanUnenter(entry, d.Performances) is { } v)
                             throw new RuleException(v);
-                        if (ev.Gender != Gender.Mixed && ev.Gender != a.Gender)
-                            w.DeleteEntry(entry.Id);   // иначе заявки пола, неправильного относительно записи, так и останутся в базе
-                    }
+                    foreach (var entry in wrong)
+                        w.DeleteEntry(entry.Id);   // иначе заявки пола, неправильного относительно записи, так и останутся в базе
+                }
                 w.UpdateAthlete(a);
             }
         }

@@ -153,6 +153,20 @@ public static class EventOperations
                 w.InsertRound(RoundDefaults.Create(ev, 1, 1, "", d.Competition.Settings));
             }
         }
+        // Another kind of event (discipline, distance or relay form) takes that kind's round
+        // defaults while nothing is seeded; the rounds keep their names and times.
+        else if ((old.Discipline != ev.Discipline || old.Distance != ev.Distance || old.IsRelay != ev.IsRelay)
+                 && !d.Rounds.Where(r => r.EventId == ev.Id).SelectMany(d.PerformancesOf).Any())
+        {
+            var rounds = d.RoundsOf(ev).ToList();
+            for (var i = 0; i < rounds.Count; i++)
+            {
+                var fresh = RoundDefaults.Create(ev, i + 1, rounds.Count, rounds[i].Name, d.Competition.Settings);
+                (rounds[i].Seeding, rounds[i].Attempts, rounds[i].Finalists, rounds[i].Advancement) =
+                    (fresh.Seeding, fresh.Attempts, fresh.Finalists, fresh.Advancement);
+                w.UpdateRound(rounds[i]);
+            }
+        }
 
         if (old.MarkKind != ev.MarkKind)
         {

@@ -119,9 +119,9 @@ public static partial class RoundQueries
             var earlier = d.Rounds.Where(r => r.EventId == ev.Id && r.Number < round.Number)
                 .Select(r => r.Id).ToList();
 
-            // A withdrawn athlete drops out of every later phase.
+            // An athlete who did not start or did not finish drops out of every later phase.
             var abandoned = new HashSet<long>(d.Performances.Where(p => earlier.Contains(p.RoundId)
-                && p.Status == ResultStatus.DNF).Select(p => p.EntryId));
+                && p.Status is ResultStatus.DNS or ResultStatus.DNF).Select(p => p.EntryId));
 
             // Combined phases ignore the previous phase's standings; each is reseeded from seed
             // marks.

@@ -115,7 +115,8 @@ public sealed class EntryImport
     {
         var p = r.Athlete;
 
-        if (p.LastName.Trim().Length == 0 && p.FirstName.Trim().Length == 0)
+        // An athlete needs a last name; a first name alone is not enough to save one.
+        if (p.LastName.Trim().Length == 0)
         {
             Error(r, ImportIssueCode.NameMissing);
             return false;
@@ -351,7 +352,7 @@ public sealed class EntryImport
         for (var i = 0; i < r.RelayMembers.Count && i < ev.RelayLegs; i++)
         {
             var p = r.RelayMembers[i];
-            if (p.LastName.Trim().Length == 0 && p.FirstName.Trim().Length == 0) continue;
+            if (p.LastName.Trim().Length == 0) continue;
 
             // A member with no gender of their own takes the team's gender, which may be Mixed for
             // a mixed relay; that member is then skipped with a warning.

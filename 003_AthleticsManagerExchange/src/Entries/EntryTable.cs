@@ -288,9 +288,9 @@ public static class EntryTable
                 RelayGender = hasAthlete ? "" : Get(EntryColumn.Gender)
             };
 
-            string eventNumber = Get(EntryColumn.EventNumber);
-            // When an event-number cell is present it wins over the event-name column. "3, 5"
-            // yields ["3", "5"], and EventIsNumber records which source was used.
+            // The event number is ignored when a name is given (§2.1). "3, 5" yields ["3", "5"],
+            // and EventIsNumber records which source was used.
+            string eventNumber = Get(EntryColumn.EventName).Length > 0 ? "" : Get(EntryColumn.EventNumber);
             var eventNames = eventNumber.Length > 0
                 ? eventNumber.Split([',', ';', '/', ' '], StringSplitOptions.RemoveEmptyEntries).Select(n => n.Trim()).ToList()
                 : EventListSplitter.Split(Get(EntryColumn.EventName));
