@@ -97,6 +97,16 @@ public sealed class LicenceTests : IDisposable
         await vm.InstallUpdateCommand.ExecuteAsync(null);
         Assert.Equal((string.Format(Strings.Update_Failed, Strings.Update_BadFile), true), (vm.Status, vm.StatusIsError));
         Assert.False(File.Exists(target));
+
+        // A server that never answers: the download times out with a message and the update can be tried again.
+        using var silent = new TcpListener(IPAddress.Loopback, 0);
+        silent.Start();
+        var client = new LicenseServerClient(new HttpClient { Timeout = TimeSpan.FromSeconds(1) },
+            new AppSettings { ServerUrl = $"http://127.0.0.1:{((IPEndPoint)silent.LocalEndpoint).Port}" });
+        var stalled = Main(new UpdateService(client, releaseKey, _paths, new Version(1, 0, 0)));
+        stalled.AvailableUpdate = vm.AvailableUpdate;
+        await stalled.InstallUpdateCommand.ExecuteAsync(null);
+        Assert.Equal((string.Format(Strings.Update_Failed, Strings.Server_Timeout), false), (stalled.Status, stalled.IsUpdating));
     }
 
     private MainViewModel Main(UpdateService updates)

@@ -1,6 +1,8 @@
 using AthleticsManager.App.Resources;
 using AthleticsManager.App.ViewModels;
 using AthleticsManager.Core.Combined;
+using AthleticsManager.Core.Field;
+using AthleticsManager.Core.Marks;
 using AthleticsManager.Core.Model;
 using AthleticsManager.Data.Operations;
 
@@ -104,6 +106,19 @@ public class ResultsTests
         r.RemoveHeightCommand.Execute(1850L);
         Assert.Equal(("1800", 1), (string.Join(" ", r.Heights), r.Rows[1].Attempts.Count));
         Assert.All(app.Vm.Session!.Data.PerformancesOf(app.Vm.Session.Data.RoundsOf(ev).Single()), p => Assert.Single(p.VerticalAttempts));
+    }
+
+    [Fact]
+    public void FieldOrder_TheBestEightGoOnInReverseOrder_AndAFinalistWhoRetiresLetsNoOneIn()
+    {
+        var ps = Enumerable.Range(1, 9).Select(i => new Performance
+        {
+            Id = i, HorizontalAttempts = Enumerable.Repeat(HorizontalAttempt.Valid(new Mark(MarkKind.Distance, 7000 + 10 * i), null), 3).ToList(),
+        }).ToList();
+        var round = new Round { Attempts = 6, Finalists = 8 };
+        Assert.Equal((2L, 3), (FieldOrder.NextHorizontal(round, ps)!.Performance.Id, FieldOrder.NextHorizontal(round, ps)!.Attempt));
+        ps[8].Status = ResultStatus.DNF;
+        Assert.Equal(2L, FieldOrder.NextHorizontal(round, ps)!.Performance.Id);
     }
 
     [Fact]

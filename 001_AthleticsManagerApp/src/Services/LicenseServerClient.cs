@@ -82,6 +82,11 @@ public sealed class LicenseServerClient(HttpClient http, AppSettings settings) :
         {
             throw new ServerUnavailableException(ex.InnerException?.Message ?? ex.Message, ex);
         }
+        catch (TaskCanceledException ex)
+        {
+            // A timeout is reported as one, as in SendAsync.
+            throw new ServerUnavailableException(Resources.Strings.Server_Timeout, ex);
+        }
     }
 
     /// <summary>

@@ -150,7 +150,8 @@ public sealed class LicenseService(AppPaths paths, IMachineInfo machine, RSA lic
         if (response.Error is ActivationError.UnknownKey
             or ActivationError.Expired
             or ActivationError.Blocked
-            or ActivationError.NotBound)
+            or ActivationError.NotBound
+            or ActivationError.BoundToOtherMachine)
         {
             Remove(current.KeyId, response.Error);
             return RefreshResult.Revoked;

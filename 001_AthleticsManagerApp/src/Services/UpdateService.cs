@@ -64,7 +64,16 @@ public sealed class UpdateService
         // update directory.
         Directory.CreateDirectory(paths.UpdateDirectory);
         string target = Path.Combine(paths.UpdateDirectory, manifest.File);
-        await server.DownloadAsync(manifest.File, target, ct).ConfigureAwait(false);
+        try
+        {
+            await server.DownloadAsync(manifest.File, target, ct).ConfigureAwait(false);
+        }
+        catch
+        {
+            // A download broken off leaves no partial installer behind.
+            if (File.Exists(target)) File.Delete(target);
+            throw;
+        }
 
         var info = new FileInfo(target);
         string hash;

@@ -26,9 +26,10 @@ public static class FieldOrder
         int total = round.Attempts, cut = total > 3 && round.Finalists > 0 ? 3 : total;
         for (int cycle = 0; cycle < total; cycle++)
         {
-            // This is recomputed for each cycle, but only from the first cut attempts, so results
-            // in the final rounds never reshuffle the order.
-            var sequence = cycle < cut ? active : FinalOrder(active, cut, round.Finalists);
+            // This is recomputed for each cycle, but only from the first cut attempts and over
+            // everyone, so results or statuses in the final rounds never reshuffle the order or
+            // let a ninth athlete in.
+            var sequence = cycle < cut ? active : FinalOrder(ordered, cut, round.Finalists).Where(Active).ToList();
             foreach (var p in sequence)
                 if (p.HorizontalAttempts.Count <= cycle) return new AttemptSlot(p, cycle, null);
         }
