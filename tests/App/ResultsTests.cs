@@ -116,7 +116,8 @@ public class ResultsTests
             Id = i, HorizontalAttempts = Enumerable.Repeat(HorizontalAttempt.Valid(new Mark(MarkKind.Distance, 7000 + 10 * i), null), 3).ToList(),
         }).ToList();
         var round = new Round { Attempts = 6, Finalists = 8 };
-        Assert.Equal((2L, 3), (FieldOrder.NextHorizontal(round, ps)!.Performance.Id, FieldOrder.NextHorizontal(round, ps)!.Attempt));
+        var next = FieldOrder.NextHorizontal(round, ps)!;
+        Assert.Equal((2L, 3), (next.Performance.Id, next.Attempt));
         ps[8].Status = ResultStatus.DNF;
         Assert.Equal(2L, FieldOrder.NextHorizontal(round, ps)!.Performance.Id);
     }

@@ -68,11 +68,12 @@ public static class RoundCalculator
                     round.Advancement.ByPlace, w => w.Line.HeatPlace!.Value, q, tied);
             // Everyone who meets the qualifying standard goes through too (Q); the by-mark spots
             // then fill up to ByMark.
-            var met = ranked.Where(w => round.QualifyingStandard is { } standard && !ineligible(w.Line.Performance.EntryId)
-                && !q.Contains(w) && !tied.Contains(w) && !standard.IsBetterThan(w.Line.Mark!.Value)).ToList();
+            var open = ranked.Where(w => !ineligible(w.Line.Performance.EntryId) && !q.Contains(w) && !tied.Contains(w)).ToList();
+            var met = round.QualifyingStandard is { } standard
+                ? open.Where(w => !standard.IsBetterThan(w.Line.Mark!.Value)).ToList()
+                : new List<Work>();
             q.AddRange(met);
-            Cut(ranked.Where(w => !ineligible(w.Line.Performance.EntryId) && !q.Contains(w) && !tied.Contains(w)).ToList(),
-                Math.Max(0, round.Advancement.ByMark - met.Count), w => w.Line.Place!.Value, qq, tied);
+            Cut(open.Except(met).ToList(), Math.Max(0, round.Advancement.ByMark - met.Count), w => w.Line.Place!.Value, qq, tied);
             foreach (var w in q) w.Line.Qualification = Qualification.ByPlace;
             foreach (var w in qq) w.Line.Qualification = Qualification.ByMark;
         }

@@ -156,7 +156,7 @@ public static class EventOperations
         // Another kind of event (discipline, distance or relay form) takes that kind's round
         // defaults while nothing is seeded; the rounds keep their names and times.
         else if ((old.Discipline != ev.Discipline || old.Distance != ev.Distance || old.IsRelay != ev.IsRelay)
-                 && !d.Rounds.Where(r => r.EventId == ev.Id).SelectMany(d.PerformancesOf).Any())
+                 && !results.Any())
         {
             var rounds = d.RoundsOf(ev).ToList();
             for (var i = 0; i < rounds.Count; i++)

@@ -290,10 +290,11 @@ public static class EntryTable
 
             // The event number is ignored when a name is given (§2.1). "3, 5" yields ["3", "5"],
             // and EventIsNumber records which source was used.
-            string eventNumber = Get(EntryColumn.EventName).Length > 0 ? "" : Get(EntryColumn.EventNumber);
+            string eventName = Get(EntryColumn.EventName);
+            string eventNumber = eventName.Length > 0 ? "" : Get(EntryColumn.EventNumber);
             var eventNames = eventNumber.Length > 0
                 ? eventNumber.Split([',', ';', '/', ' '], StringSplitOptions.RemoveEmptyEntries).Select(n => n.Trim()).ToList()
-                : EventListSplitter.Split(Get(EntryColumn.EventName));
+                : EventListSplitter.Split(eventName);
 
             // a line without an athlete and without an event carries nothing
             if (!hasAthlete && eventNames.Count == 0)
