@@ -329,8 +329,7 @@ public sealed class StoreWriter
         }
 
         var storedSplits = _c.Query<long>("SELECT ms FROM split WHERE performance_id = @Id ORDER BY seq;", new { p.Id }, transaction: _tx).ToList();
-        // The comparison widens the split values element by element; the stored rows are read
-        // ordered by seq so the order matches the list.
+        // The stored rows are read ordered by seq so the order matches the list.
         if (!storedSplits.SequenceEqual(p.SplitsMs))
         {
             Run("DELETE FROM split WHERE performance_id = @Id;", new { p.Id });

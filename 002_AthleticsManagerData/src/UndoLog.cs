@@ -58,7 +58,7 @@ END;", null, tx);
 CREATE TRIGGER undo_{t}_update AFTER UPDATE ON {t2} WHEN (SELECT recording FROM undo_state WHERE id = 1) IS NOT NULL AND ({changed})
 BEGIN
     INSERT INTO undo_step (action_id, sql) VALUES ((SELECT recording FROM undo_state WHERE id = 1),
-        'UPDATE {Escape(t2)} SET ' || {setClause} || ' WHERE rowid = ' || old.rowid);
+        'UPDATE {Escape(t2)} SET ' || {setClause} || ' WHERE rowid = ' || new.rowid);
 END;", null, tx);
 
             string columns = string.Join(", ", cols.Select(Quote));

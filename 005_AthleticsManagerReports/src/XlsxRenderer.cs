@@ -26,8 +26,9 @@ namespace AthleticsManager.Reports {
                                                  .Select(t => t.Columns.Count).DefaultIfEmpty(1).Max());
                     foreach (var block in part.Blocks)
                         row = Write(ws, block, row, 1, width);
-                    // Auto-fit only the rows written so far, with widths kept between 8 and 60.
-                    ws.Columns(1, width).AdjustToContents(1, row, 8, 60);
+                    // Auto-fit only the rows written so far, with widths kept between 8 and 60, up to
+                    // the last column used, which column groups can push past the width.
+                    ws.Columns(1, Math.Max(width, ws.LastColumnUsed()?.ColumnNumber() ?? 1)).AdjustToContents(1, row, 8, 60);
                     var brand = report.Brand;
                     if (brand != null) {
                         // The branding line goes one row below the content, leaving a blank row
@@ -70,11 +71,13 @@ namespace AthleticsManager.Reports {
                     int rowEnd = row;
                     int col = column;
                     // Each group gets a share of the width by weight, e.g. width 6 with weights 1
-                    // and 2 gives 2 and 4 columns. Rounding can make the shares sum to more or
+                    // and 2 gives 2 and 4 columns, but no less than its widest table, so a table
+                    // never runs into the next group. Rounding can make the shares sum to more or
                     // less than the width.
                     double total = split.Columns.Sum(c => c.Weight);
                     foreach (var part in split.Columns) {
-                        int cellWidth = Math.Max(1, (int)Math.Round(width * part.Weight / total));
+                        int cellWidth = Math.Max(Math.Max(1, (int)Math.Round(width * part.Weight / total)),
+                            Report.Flatten(part.Blocks).OfType<ReportTable>().Select(t => t.Columns.Count).DefaultIfEmpty(1).Max());
                         int r = row;
                         foreach (var inner in part.Blocks) r = Write(sheet, inner, r, col, cellWidth);
                         // The next block starts below the tallest group.

@@ -1,3 +1,4 @@
+using AthleticsManager.App.Infrastructure;
 using AthleticsManager.App.Resources;
 using AthleticsManager.App.ViewModels;
 using AthleticsManager.Core.Model;
@@ -67,6 +68,11 @@ public class AthletesTests
         vm.EventFilter = choice.EventId;
         Assert.Equal(new[] { ivanov.Id }, vm.Athletes.Select(r => r.Id));
         vm.EventFilter = 0;
+        // The event made a long jump while the card is shown: its row follows the name and the mark kind.
+        app.Vm.Program.Editor.Name = "Прыжок в длину";
+        app.Vm.Program.Editor.Discipline = Discipline.LongJump;
+        choice = Assert.Single(vm.EventChoices);
+        Assert.Equal((true, MaskKind.Metres), (choice.Title.Contains("Прыжок в длину"), choice.Mask));
 
         vm.SetSelection(vm.Athletes.ToList());
         app.Dialogs.Answer = false;

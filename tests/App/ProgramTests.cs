@@ -36,6 +36,12 @@ public class ProgramTests
         c.AddJudgeCommand.Execute(null);
         c.Judges[0].Name = "Петров";
         c.Judges[0].Role = "Стартер";
+        // Undoing a second judge while a blank row is open takes his row away, not the blank one.
+        c.AddJudgeCommand.Execute(null);
+        c.Judges[1].Name = "Сидоров";
+        c.AddJudgeCommand.Execute(null);
+        app.Vm.UndoCommand.Execute(null);
+        Assert.Equal(["Петров", ""], c.Judges.Select(j => j.Name));
         c.AddPlaceCommand.Execute(null);
         c.AddPlaceCommand.Execute(null);
         c.PointRows[0].Individual = "5";

@@ -119,6 +119,9 @@ public class ProtocolsTests
         vm.PrintCommand.Execute(null);
         Assert.Single(vm.BuildReport().Parts);
         Assert.Empty(app.Dialogs.Errors);
+        // A start list lists rounds: the event checked above does not check the round of the same id.
+        vm.SelectedTemplate = vm.Templates.Single(t => t.Id == "start");
+        Assert.Equal(0, vm.CheckedCount);
 
         vm.CheckNoneCommand.Execute(null);
         Assert.Equal(0, vm.CheckedCount);

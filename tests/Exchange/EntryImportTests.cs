@@ -1,6 +1,7 @@
 using System.Text;
 using AthleticsManager.Core.Events;
 using AthleticsManager.Core.Model;
+using AthleticsManager.Core.Rules;
 using AthleticsManager.Data;
 using AthleticsManager.Data.Operations;
 using AthleticsManager.Exchange.Entries;
@@ -14,7 +15,7 @@ public sealed class EntryImportTests : IDisposable
     private const string LynxPad =
         "A,Иванов,Иван,M,Динамо,1,10.52,,LIC1,10.60,10.40\r\n" +
         "A,Smith,John,M,Unattached,3,21-04.00,E,,,\r\n" +
-        "L,Динамо,A,M,4,42.10,7,Иванов,Иван,M,8,Петров,Пётр,M\r\n";
+        "L,Динамо,A,M,4,42.10,7,Иванов,Иван,M,8,Петров,Пётр,M,9,Петрова,Анна,F\r\n";
 
     private readonly string _dir = Directory.CreateTempSubdirectory().FullName;
     private readonly CompetitionStore _store;
@@ -68,15 +69,18 @@ public sealed class EntryImportTests : IDisposable
     public void SemicolonCsvInWindows1251_IsImported()
     {
         var path = FileOf("заявка.csv", TextFile.Windows1251.GetBytes(
-            "Заявка на первенство города\r\nФамилия;Имя;Пол;Дата рождения;Команда;Вид;Результат\r\n" +
-            "Иванов;Иван;м;12.03.2005;Динамо;100 м;10,52\r\nЁлкина;Анна;ж;2006;Динамо;100 м;12,1\r\n"));
+            "Заявка на первенство города\r\nФамилия;Имя;Пол;Дата рождения;Команда;Вид;Результат;Разряд\r\n" +
+            "Иванов;Иван;м;12.03.2005;Динамо;100 м;10,52\r\nЁлкина;Анна;ж;2006;Динамо;100 м;12,1\r\n" +
+            "Кузнецов;Олег;м;2004;Динамо;100 м, Прыжок в длину;;кмс\r\n"));
         var source = EntrySource.FromFile(path);
 
         var report = Import(_store, source);
 
         Assert.Equal(2, source.HeaderLine);
         Assert.Empty(report.Issues);
-        Assert.Equal((2, 1, 2), (report.AthletesAdded, report.TeamsAdded, report.EntriesAdded));
+        Assert.Equal((3, 1, 4), (report.AthletesAdded, report.TeamsAdded, report.EntriesAdded));
+        // One rank for two events holds for both.
+        Assert.Equal(["КМС", "КМС"], _store.Load().Entries.Where(e => e.SportsRank.Length > 0).Select(e => e.SportsRank));
         Assert.Equal(10520, Seed("Иванов", 1));
         Assert.Equal(12100, Seed("Ёлкина", 2));
         Assert.Equal(new DateTime(2005, 3, 12), _store.Load().Athletes.Single(a => a.LastName == "Иванов").BirthDate);
@@ -139,7 +143,8 @@ public sealed class EntryImportTests : IDisposable
         var report = Import(_store, source);
 
         Assert.Equal(EntryFormat.LynxPad, source.Format);
-        Assert.Empty(report.Issues);
+        // A woman named in the men's relay team is left out of it, with a warning.
+        Assert.Equal((ImportSeverity.Warning, RuleCode.GenderMismatch), (Assert.Single(report.Issues).Severity, report.Issues[0].Rule!.Code));
         Assert.Equal((3, 1, 2), (report.EntriesAdded, report.RelayTeamsAdded, report.RelayLegsSet));
         var d = _store.Load();
         Assert.Equal(6500, Seed("Smith", 3)); // 21 ft 4 in

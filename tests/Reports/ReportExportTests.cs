@@ -24,11 +24,15 @@ public class ReportExportTests
         table.Add(new ReportRow([new ReportCell("1") { RowSpan = 2 }, "Иванов", "10,52"])).Row("Петров", "10,52");
         report.AddPart("Забег 1").Text("Бег 100 м", bold: true).Add(table);
         report.AddPart("Итоги", PageOrientation.Landscape)
-            .Add(new ColumnsBlock().Column(2, new TextBlock("Главный судья")).Column(1, new TextBlock("Секретарь")));
+            .Add(new ColumnsBlock().Column(2, new TextBlock("Главный судья"), Judge("Сидоров", "ВК", "Москва"))
+                .Column(1, new TextBlock("Секретарь"), Judge("Кузнецов", "1К", "Тула")));
         var path = Path.Combine(Dir, "report." + ext);
         save(report, path);
         return path;
     }
+
+    private static ReportTable Judge(params string[] cells) =>
+        new ReportTable().Column("Судья", 3).Column("Категория", 1).Column("Город", 2).Row(cells);
 
     private static void AssertWords(string text)
     {
@@ -87,6 +91,8 @@ public class ReportExportTests
 
         Assert.Equal(["Забег 1", "Итоги"], book.Worksheets.Select(s => s.Name));
         Assert.Contains(book.Worksheet(1).MergedRanges, r => r.RangeAddress.ToString() == "A3:A4");
+        // Each column group is as wide as its table, so the second table starts past the first.
+        Assert.Equal(["Сидоров", "ВК", "Москва", "Кузнецов", "1К", "Тула"], book.Worksheet(2).Row(3).CellsUsed().Select(c => c.GetString()));
         AssertWords(string.Join(" ", book.Worksheets.SelectMany(s => s.CellsUsed()).Select(c => c.GetString())));
     }
 

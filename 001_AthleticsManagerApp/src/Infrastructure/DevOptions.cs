@@ -22,10 +22,10 @@ public sealed class DevOptions
             var isSnapshotPath = args[i] == "--snapshot" && i + 1 < args.Length;
             if (isSnapshotPath)
                 opts.SnapshotDirectory = args[++i];
-            else if (args[i] == "--snapshot-delay" && i + 1 < args.Length && int.TryParse(args[i + 1], out var ms))
+            else if (args[i] == "--snapshot-delay" && i + 1 < args.Length)
             {
-                opts.SnapshotDelayMs = ms;
-                i++;
+                if (int.TryParse(args[++i], out var ms))
+                    opts.SnapshotDelayMs = ms;
             }
             //positional file: the first one wins
             else if (!args[i].StartsWith("--", StringComparison.Ordinal) && opts.FileToOpen == null)

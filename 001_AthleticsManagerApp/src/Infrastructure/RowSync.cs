@@ -60,7 +60,8 @@ public static class RowSync
         if (keepBlanks)
             for (var i = rows.Count - 1; i >= 0 && isBlank(rows[i]); i--) trailing++;
         var keep = items.Count + trailing;
-        while (rows.Count > keep) rows.RemoveAt(rows.Count - 1);
+        // Surplus filled rows go from just past the items, so the kept blank rows stay at the end.
+        while (rows.Count > keep) rows.RemoveAt(items.Count);
         while (rows.Count < keep) rows.Add(create());
         // Rows beyond the item count are left untouched, so the kept blank rows stay blank.
         for (var i = 0; i < items.Count; i++) fill(rows[i], items[i]);

@@ -663,7 +663,8 @@ public sealed partial class AthletesViewModel : ObservableObject
         var events = data.Events.Where(e => !e.IsRelay
                 && (e.Gender == Gender.Mixed || e.Gender == athlete.Gender))
             .ToList();
-        RowSync.Sync(EventChoices, events, e => e.Id, r => r.EventId,
+        // A renamed event or one of another mark kind gets a new row, so its title and mask follow.
+        RowSync.Sync(EventChoices, events, e => (e.Id, EventTitle(e), e.MarkKind), r => (r.EventId, r.Title, r.Kind),
             e => FillRow(new EventChoiceVm(this) { EventId = e.Id, Title = EventTitle(e), Kind = e.MarkKind }, e),
             (r, e) => FillRow(r, e));
 

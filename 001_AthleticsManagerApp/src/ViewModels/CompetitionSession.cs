@@ -29,7 +29,9 @@ public sealed class CompetitionSession : IDisposable
     {
         _store = store;
         _feedback = feedback;
-        Data = store.Load();
+        // A file that fails to load is closed again, as no session is returned to dispose it.
+        try { Data = store.Load(); }
+        catch { store.Dispose(); throw; }
         // Input masks read a shared format, so it is set here and after every reload to follow the
         // open file's settings.
         InputMasks.Format = Format;

@@ -216,7 +216,7 @@ public sealed partial class CompetitionViewModel : EditableRow
         if (path is null) return;
         byte[] data;
         try { data = File.ReadAllBytes(path); }
-        catch (IOException ex) { _session.ReportError(ex.Message); return; }
+        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException) { _session.ReportError(ex.Message); return; }
         // Files over two million bytes are rejected before the competition is touched, so an
         // oversized logo never reaches storage.
         if (data.Length > 2_000_000)

@@ -238,20 +238,20 @@ public sealed partial class MainViewModel : ObservableObject, IFeedback, INaviga
 
     /// <summary>
     /// <paramref name="report"/> — строка состояния рассказывает о копии (вручную и при открытии).
-    /// Простая запись по таймеру её не затрагивает.
+    /// Простая запись по таймеру её не затрагивает. Возвращает, сделана ли копия.
     /// </summary>
-    private void MakeBackup(BackupReason reason, bool report = false)
+    private bool MakeBackup(BackupReason reason, bool report = false)
     {
         if (_backups is null || Session is not { } session)
         {
-            return;
+            return false;
         }
 
         // Manual and reporting backups ignore the Enabled setting; only silent timer and lifecycle
         // backups respect it.
         if (!report && !BackupOptions.Enabled)
         {
-            return;
+            return false;
         }
 
         try
@@ -267,11 +267,13 @@ public sealed partial class MainViewModel : ObservableObject, IFeedback, INaviga
                 Info(string.Format(CultureInfo.CurrentCulture, Strings.Backups_Made,
                     backup.Time.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.CurrentCulture)));
             }
+            return true;
         }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException or SqliteException)
         {
             Log.Warning(ex, "Резервная копия {Path}", session.Path);
             Error(string.Format(CultureInfo.CurrentCulture, Strings.Backups_Failed, ex.Message));
+            return false;
         }
     }
 
@@ -299,10 +301,11 @@ public sealed partial class MainViewModel : ObservableObject, IFeedback, INaviga
             // Read first: the "before restore" copy below may prune the chosen copy away.
             var content = File.ReadAllBytes(backup.Path);
 
-            // Текущее состояние файла, который сейчас откроется, тоже сохраняем.
+            // Текущее состояние файла, который сейчас откроется, тоже сохраняем; без этой копии
+            // файл не перезаписывается.
             if (Session is { } open && SamePath(open.Path, target))
             {
-                MakeBackup(BackupReason.Restore, true);
+                if (!MakeBackup(BackupReason.Restore, true)) return;
                 // Cleared so CloseSession does not write a second Close backup right after the
                 // Restore one.
                 _dirty = false;

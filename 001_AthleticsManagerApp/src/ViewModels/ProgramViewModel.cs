@@ -197,9 +197,10 @@ public sealed partial class ProgramViewModel : ObservableObject
 
     public Event? CurrentEvent => CurrentRound == null ? null : Data.EventOf(CurrentRound);
 
-    partial void OnSearchChanged(string value) => RefreshList();
+    // A filter that hides the selected row moves the selection, so the panes follow the list.
+    partial void OnSearchChanged(string value) => Refresh();
 
-    partial void OnGenderFilterChanged(Gender? value) => RefreshList();
+    partial void OnGenderFilterChanged(Gender? value) => Refresh();
 
     partial void OnSelectedRoundChanged(RoundItemVm? value) => ShowRound();
 

@@ -23,6 +23,7 @@ public sealed partial class ProtocolsViewModel : ObservableObject
     private readonly CompetitionSession _session;
     private readonly IDialogService _dialogs;
     private readonly ProtocolLibrary _library;
+    private bool _roundItems;  // whether Items lists rounds rather than events
 
     public ObservableCollection<ProtocolTemplate> Templates { get; } = new();
 
@@ -119,6 +120,7 @@ public sealed partial class ProtocolsViewModel : ObservableObject
             OnPropertyChanged(p);
         DeleteTemplateCommand.NotifyCanExecuteChanged();
         SaveTemplateCommand.NotifyCanExecuteChanged();
+        SaveTemplateAsCommand.NotifyCanExecuteChanged();
         ExportTemplateCommand.NotifyCanExecuteChanged();
         Changed();
     }
@@ -466,8 +468,10 @@ public sealed partial class ProtocolsViewModel : ObservableObject
     {
         var kind = Editing?.Kind;
         // Checked ids are kept across rebuilds, so refreshing competition data does not clear the
-        // user's choices.
-        HashSet<long> checkedNow = new(Items.Where(i => i.IsChecked).Select(i => i.Id));
+        // user's choices. Event and round ids are apart, so they carry over only to the same kind.
+        bool rounds = kind is ProtocolKind.StartList or ProtocolKind.RoundResults;
+        HashSet<long> checkedNow = new(Items.Where(i => i.IsChecked && rounds == _roundItems).Select(i => i.Id));
+        _roundItems = rounds;
 
         var fresh = new List<ProtocolItemVm>();
         if (kind == ProtocolKind.Results)

@@ -326,9 +326,9 @@ public sealed partial class ResultsViewModel : ObservableObject
         finally
         {
             _suppressFormula = false;
+            // Also after the early return for a round with no next round.
+            SeedNextRoundCommand.NotifyCanExecuteChanged();
         }
-
-        SeedNextRoundCommand.NotifyCanExecuteChanged();
     }
 
     private static string Who(ResultRowVm row) => row.Name;

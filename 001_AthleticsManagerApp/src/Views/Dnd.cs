@@ -49,7 +49,8 @@ public static class Dnd
     /// <summary>The row a hit falls into, found by walking up the visual tree.</summary>
     private static object? ItemAt(ItemsControl list, DependencyObject? source)
     {
-        while (source is not null && source is not ItemsControl)
+        // A grid row's cells presenter is an items control too, so the walk goes on past it.
+        while (source is not null && (source is not ItemsControl || source is System.Windows.Controls.Primitives.DataGridCellsPresenter))
         {
             if (source is DataGridRow row)
             {

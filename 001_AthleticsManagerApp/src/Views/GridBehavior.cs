@@ -39,7 +39,7 @@ public static class GridBehavior
             s.SelectionChanged += OnSelectionChanged;
             // Called once at once, so the handler starts with the current selection instead of
             // waiting for the first change.
-            handler(SelectedItems(s));
+            handler(SelectedItems(s).Cast<object?>().ToList());
         }
     }
 

@@ -18,13 +18,16 @@ public static class FocusBehavior
 
     private static void OnChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-        if (d is FrameworkElement el && e.NewValue is true)
+        if (d is FrameworkElement el)
         {
-            // Setting the property to false later does not remove this handler, and each true adds
-            // another one; it fires on every Loaded, including after the control is re-attached.
-            el.Loaded += (_, _) => el.Focus();
+            // Removed before any add, so false turns it off and a repeated true never doubles it;
+            // it fires on every Loaded, including after the control is re-attached.
+            el.Loaded -= OnLoaded;
+            if (e.NewValue is true) el.Loaded += OnLoaded;
         }
     }
+
+    private static void OnLoaded(object sender, RoutedEventArgs e) => ((FrameworkElement)sender).Focus();
 }
 
 /// <summary>

@@ -222,13 +222,14 @@ public static class EventOperations
             return;
         var rs = d.RoundsOf(ev).ToList();
         // Surplus rounds are removed from the end. A surplus round with performances stops the
-        // operation, but rounds deleted before it in this loop stay deleted.
+        // operation before any round is deleted.
         foreach (var r in rs.Skip(names.Count))
         {
             if (d.PerformancesOf(r).Any())
                 throw new RuleException(RuleCode.CannotRemoveRoundWithResults, r.Name);
-            w.DeleteRound(r.Id);
         }
+        foreach (var r in rs.Skip(names.Count))
+            w.DeleteRound(r.Id);
         for (var i = 0; i < names.Count; i++)
         {
             // A fresh round is built for every position, even an existing one, to supply default

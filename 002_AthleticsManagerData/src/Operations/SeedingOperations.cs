@@ -238,12 +238,11 @@ public static class SeedingOperations
             .Where(p => p.RoundId == roundId && ids.Contains(p.EntryId))
             .ToList();
 
+        // Every entry is checked before any is taken off, so a refusal leaves the grid as it was.
+        if (moving.Any(RoundQueries.HasResult))
+            throw new RuleException(RuleCode.CannotChangeSeededRound);
         foreach (var p in moving)
-        {
-            if (RoundQueries.HasResult(p))
-                throw new RuleException(RuleCode.CannotChangeSeededRound);
             w.DeletePerformance(p.Id);
-        }
     }
 
     /// <summary>Добавляет пустой забег в конец круга.</summary>

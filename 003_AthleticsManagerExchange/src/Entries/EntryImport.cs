@@ -362,6 +362,12 @@ public sealed class EntryImport
                 Warning(r, ImportIssueCode.BadGender, p.Gender);
                 continue;
             }
+            // §1.5: a member of the other gender does not run in a single-gender relay; skipped too.
+            if (ev.Gender != Gender.Mixed && g != ev.Gender)
+            {
+                _report.Add(r.Line, ImportSeverity.Warning, new RuleViolation(RuleCode.GenderMismatch));
+                continue;
+            }
 
             var athlete = FindOrCreateAthlete(r, p, g.Value, teamId);
 

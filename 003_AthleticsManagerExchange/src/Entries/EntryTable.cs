@@ -312,7 +312,10 @@ public static class EntryTable
 
             // event-specific columns can be one value per named event ("500/1000")
             var marks = PerEvent(file, l.Number, Get(EntryColumn.SeedMark), eventNames.Count, ImportIssueCode.MarkListMismatch);
-            var ranks = PerEvent(file, l.Number, record.SportsRank, eventNames.Count, ImportIssueCode.RankListMismatch);
+            // A single rank is the athlete's own and holds for every event on the line.
+            var ranks = EventListSplitter.SplitValues(record.SportsRank) is { Count: 1 } one
+                ? Enumerable.Repeat(one[0], eventNames.Count).ToArray()
+                : PerEvent(file, l.Number, record.SportsRank, eventNames.Count, ImportIssueCode.RankListMismatch);
 
             for (int i = 0; i < eventNames.Count; i++)
             {
