@@ -42,7 +42,7 @@ public class ResultsTests
         var (ev, program) = Setup(app, new Event { Name = "100 м", Discipline = Discipline.Track, Distance = 100 }, 4, "Забеги", "Финал");
         var r = program.Results;
         var data = () => app.Vm.Session!.Data;
-        r.SelectedHeat = r.HeatOptions[1].Value;
+        // The one heat takes the wind while the heat choice stays on "all heats".
         r.HeatWind = "-0,3";
         r.SaveHeatWindCommand.Execute(null);
         var rows = r.Rows.ToList();

@@ -164,7 +164,8 @@ public sealed partial class ResultsViewModel : ObservableObject
             SelectedHeat = null;
         }
 
-        var heat = heats.FirstOrDefault(h => h.Id == SelectedHeat);
+        // With a single heat the wind box belongs to it, also while "all heats" is chosen.
+        var heat = heats.FirstOrDefault(h => h.Id == SelectedHeat) ?? (heats.Count == 1 ? heats[0] : null);
         HeatWind = Texts.Wind(heat?.Wind, Format);
         HeatWindError = "";
         RoundStandings? standings = null;
@@ -486,7 +487,7 @@ public sealed partial class ResultsViewModel : ObservableObject
     [RelayCommand]
     private void SaveHeatWind()
     {
-        if (SelectedHeat is not { } heatId)
+        if ((SelectedHeat ?? (_round is { } round && Data.HeatsOf(round).ToList() is [var only] ? only.Id : null)) is not { } heatId)
         {
             return;
         }
