@@ -157,10 +157,10 @@ public sealed partial class MainViewModel : ObservableObject, IFeedback, INaviga
             Strings.Main_LicenseInfo, LicenseTexts.KeyType(license));
         _status = Strings.Main_NoFile;
 
-        // The settings path is passed only when real settings were supplied, so the default
-        // AppSettings built here is never written over the user's file.
+        // Saves go through SaveSettings, which writes only real settings to their file, so the
+        // default AppSettings built here is never written over the user's file.
         Settings = new SettingsViewModel(
-            settings ?? new AppSettings(), settings is null ? null : settingsPath, dialogs, this,
+            settings ?? new AppSettings(), SaveSettings, dialogs, this,
             licenseService, license, updates.CurrentVersion,
             () => Session?.Data.Competition, backups?.Root);
 

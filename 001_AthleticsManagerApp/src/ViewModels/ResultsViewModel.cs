@@ -164,8 +164,8 @@ public sealed partial class ResultsViewModel : ObservableObject
             SelectedHeat = null;
         }
 
-        // With a single heat the wind box belongs to it, also while "all heats" is chosen.
-        var heat = heats.FirstOrDefault(h => h.Id == SelectedHeat) ?? (heats.Count == 1 ? heats[0] : null);
+        var windHeat = WindHeat(heats);
+        var heat = heats.FirstOrDefault(h => h.Id == windHeat);
         HeatWind = Texts.Wind(heat?.Wind, Format);
         HeatWindError = "";
         RoundStandings? standings = null;
@@ -484,10 +484,14 @@ public sealed partial class ResultsViewModel : ObservableObject
             w => ResultOperations.SetStatus(w, new[] { id }, rule.Length > 0 ? ResultStatus.DQ : ResultStatus.OK, rule));
     }
 
+    // The heat the wind box belongs to: the chosen one, or with a single heat that one, also while
+    // "all heats" is chosen.
+    private long? WindHeat(IReadOnlyList<Heat> heats) => SelectedHeat ?? (heats.Count == 1 ? heats[0].Id : null);
+
     [RelayCommand]
     private void SaveHeatWind()
     {
-        if ((SelectedHeat ?? (_round is { } round && Data.HeatsOf(round).ToList() is [var only] ? only.Id : null)) is not { } heatId)
+        if (_round is not { } round || WindHeat(Data.HeatsOf(round).ToList()) is not { } heatId)
         {
             return;
         }

@@ -7,7 +7,6 @@ using AthleticsManager.Core.Model;
 using AthleticsManager.Licensing;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Serilog;
 
 namespace AthleticsManager.App.ViewModels;
 
@@ -18,18 +17,18 @@ namespace AthleticsManager.App.ViewModels;
 public sealed partial class SettingsViewModel : ObservableObject
 {
     private readonly AppSettings _settings;
-    private readonly string? _settingsPath;
+    private readonly Action _save;
     private readonly IDialogService _dialogs;
     private readonly IFeedback _owner;
     private readonly LicenseService? _licenseService;
     private readonly Func<Competition?> _currentCompetition;
 
-    public SettingsViewModel(AppSettings settings, string? settingsPath, IDialogService dialogs, IFeedback owner,
+    public SettingsViewModel(AppSettings settings, Action save, IDialogService dialogs, IFeedback owner,
         LicenseService? licenseService, LicenseDocument license, Version currentVersion,
         Func<Competition?> currentCompetition, string? backupRoot)
     {
         _settings = settings;
-        _settingsPath = settingsPath;
+        _save = save;
         _dialogs = dialogs;
         _owner = owner;
         _licenseService = licenseService;
@@ -335,20 +334,6 @@ public sealed partial class SettingsViewModel : ObservableObject
         OnPropertyChanged(property);
     }
 
-    /// <summary>Без пути (настройки по умолчанию) ничего не пишется.</summary>
-    private void Save()
-    {
-        if (_settingsPath is null)
-        {
-            return;
-        }
-        try
-        {
-            _settings.Save(_settingsPath);
-        }
-        catch (IOException ex)
-        {
-            Log.Warning(ex, "Сохранение настроек");
-        }
-    }
+    /// <summary>Пишет через сохранение владельца: без файла настроек ничего не пишется.</summary>
+    private void Save() => _save();
 }

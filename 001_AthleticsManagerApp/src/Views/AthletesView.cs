@@ -82,16 +82,7 @@ public partial class AthletesView : UserControl
         {
             return; // inside a cell edit the pasted text belongs to it
         }
-        string text;
-        try
-        {
-            if (!Clipboard.ContainsText())
-            {
-                return;
-            }
-            text = Clipboard.GetText();
-        }
-        catch (System.Runtime.InteropServices.COMException)
+        if (MainWindow.ClipboardText() is not { } text)
         {
             return; // the clipboard is busy or empty — nothing to do
         }

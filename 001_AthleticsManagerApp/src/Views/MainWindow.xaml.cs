@@ -108,22 +108,25 @@ public partial class MainWindow : Window
             return;
         }
 
-        string text;
-        try
+        if (ClipboardText() is not { } text)
         {
-            if (!Clipboard.ContainsText())
-            {
-                return;
-            }
-
-            text = Clipboard.GetText();
-        }
-        catch (System.Runtime.InteropServices.COMException)
-        {
-            return; // the clipboard is held by another window
+            return;
         }
 
         _vm.ImportText(text);
         e.Handled = true;
+    }
+
+    /// <summary>The clipboard's text; null when it holds none or another window holds it.</summary>
+    internal static string? ClipboardText()
+    {
+        try
+        {
+            return Clipboard.ContainsText() ? Clipboard.GetText() : null;
+        }
+        catch (System.Runtime.InteropServices.COMException)
+        {
+            return null;
+        }
     }
 }
