@@ -24,7 +24,7 @@ public static class RoundCalculator
             ? Disciplines.FromCombinedCode(code) : ev.Discipline;
         bool vertical = Disciplines.IsVertical(discipline);
         bool horizontal = !vertical && Disciplines.IsHorizontal(discipline);
-        var points = ev.Discipline == Discipline.Combined && ev.CombinedType is { } type
+        var combinedDiscipline = ev.Discipline == Discipline.Combined && ev.CombinedType is { } type
                      && round.CombinedDiscipline is { } c
             ? CombinedEventDefinitions.Disciplines(type).FirstOrDefault(x => x.Code == c) : null;
         var heatNumbers = heats.ToDictionary(h => h.Id, h => h.Number);
@@ -54,34 +54,34 @@ public static class RoundCalculator
                 w.Line.TieUnresolved |= open;
             });
 
-        if (points is not null)
+        if (combinedDiscipline is not null)
             foreach (var w in ranked)
-                w.Line.CombinedPoints = points.Points(w.Line.Mark!.Value);
+                w.Line.CombinedPoints = combinedDiscipline.Points(w.Line.Mark!.Value);
 
-        var q = new List<Work>();
-        var qq = new List<Work>();
+        var byPlace = new List<Work>();
+        var byMark = new List<Work>();
         var tied = new List<Work>();
         if (advancing)
         {
             foreach (var heat in byHeat)
                 Cut(heat.Where(w => !ineligible(w.Line.Performance.EntryId)).OrderBy(w => w.Line.HeatPlace).ToList(),
-                    round.Advancement.ByPlace, w => w.Line.HeatPlace!.Value, q, tied);
+                    round.Advancement.ByPlace, w => w.Line.HeatPlace!.Value, byPlace, tied);
             // Everyone who meets the qualifying standard goes through too (Q); the by-mark spots
             // then fill up to ByMark.
-            var open = ranked.Where(w => !ineligible(w.Line.Performance.EntryId) && !q.Contains(w) && !tied.Contains(w)).ToList();
+            var open = ranked.Where(w => !ineligible(w.Line.Performance.EntryId) && !byPlace.Contains(w) && !tied.Contains(w)).ToList();
             var met = round.QualifyingStandard is { } standard
                 ? open.Where(w => !standard.IsBetterThan(w.Line.Mark!.Value)).ToList()
                 : new List<Work>();
-            q.AddRange(met);
-            Cut(open.Except(met).ToList(), Math.Max(0, round.Advancement.ByMark - met.Count), w => w.Line.Place!.Value, qq, tied);
-            foreach (var w in q) w.Line.Qualification = Qualification.ByPlace;
-            foreach (var w in qq) w.Line.Qualification = Qualification.ByMark;
+            byPlace.AddRange(met);
+            Cut(open.Except(met).ToList(), Math.Max(0, round.Advancement.ByMark - met.Count), w => w.Line.Place!.Value, byMark, tied);
+            foreach (var w in byPlace) w.Line.Qualification = Qualification.ByPlace;
+            foreach (var w in byMark) w.Line.Qualification = Qualification.ByMark;
         }
         // By place: each heat's first qualifiers, then its second ones…, each by mark; then the q.
         var qualified = round.NextRoundRanking == NextRoundRanking.PlaceThenMark
-            ? q.GroupBy(w => w.Line.Performance.HeatId).SelectMany(g => g.Select((w, i) => (w, i)))
-                .OrderBy(x => x.i).ThenBy(x => ranked.IndexOf(x.w)).Select(x => x.w).Concat(qq.OrderBy(ranked.IndexOf))
-            : q.Concat(qq).OrderBy(ranked.IndexOf);
+            ? byPlace.GroupBy(w => w.Line.Performance.HeatId).SelectMany(g => g.Select((w, i) => (w, i)))
+                .OrderBy(x => x.i).ThenBy(x => ranked.IndexOf(x.w)).Select(x => x.w).Concat(byMark.OrderBy(ranked.IndexOf))
+            : byPlace.Concat(byMark).OrderBy(ranked.IndexOf);
 
         var lines = ranked.Concat(all.Where(w => w.Line.Mark is null).OrderBy(w => w.Line.Status))
             .Select(w => w.Line).ToList();
