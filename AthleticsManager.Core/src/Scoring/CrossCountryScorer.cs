@@ -31,9 +31,9 @@ public static class CrossCountryScorer
         int place = 0;
         foreach (var r in runners.Where(r => complete.Contains(r.Team!)))
         {
-            var team = places.TryGetValue(r.Team!, out var list) ? list : places[r.Team!] = new List<int>();
-            if (team.Count >= options.Scorers + options.Displacers) continue;
-            team.Add(++place);
+            var teamPlaces = places.TryGetValue(r.Team!, out var list) ? list : places[r.Team!] = new List<int>();
+            if (teamPlaces.Count >= options.Scorers + options.Displacers) continue;
+            teamPlaces.Add(++place);
         }
         var teams = places.Select(kv => (Team: kv.Key, Scoring: kv.Value.Take(options.Scorers).ToList()))
                           .OrderBy(t => t.Scoring.Sum()).ThenBy(t => t.Scoring.LastOrDefault()).ToList();
