@@ -27,9 +27,9 @@ public static class WpfPageRenderer
     public static FixedDocument Render(Report report)
     {
         // Preview is built with images, like PDF.
-        var builder = MigraDocRenderer.Build(report);
+        var document = MigraDocRenderer.Build(report);
         var events = new RenderEvents();
-        var renderer = new DocumentRenderer(builder);
+        var renderer = new DocumentRenderer(document);
         // Formatting must finish before page count and page info can be read.
         renderer.PrepareDocument(events);
         var formatted = renderer.FormattedDocument
