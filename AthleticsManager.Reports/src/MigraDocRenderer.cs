@@ -323,8 +323,8 @@ public static class MigraDocRenderer
         var fit = sought > widthCm ? widthCm / sought : 1;
         foreach (var column in source.Columns)
         {
-            var unit = table.AddColumn(Unit.FromCentimeter(column.WidthCm * fit));
-            unit.Format.Alignment = ToAlignment(column.Align);
+            var tableColumn = table.AddColumn(Unit.FromCentimeter(column.WidthCm * fit));
+            tableColumn.Format.Alignment = ToAlignment(column.Align);
         }
 
         if (source.ShowHeader)
