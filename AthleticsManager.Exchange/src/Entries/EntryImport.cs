@@ -11,7 +11,7 @@ using AthleticsManager.Data.Operations;
 namespace AthleticsManager.Exchange.Entries;
 
 /// <summary>
-/// Applying заявок: §2.3.
+/// Applying заявок.
 /// </summary>
 public sealed class EntryImport
 {
@@ -33,10 +33,10 @@ public sealed class EntryImport
     private readonly List<RelayMember> _members;
     private EventMapping _mapping = null!;
 
-    /// <summary>Спортсмены, обновлённые импортом (И.6: «Изменено: N»).</summary>
+    /// <summary>Спортсмены, обновлённые импортом («Изменено: N»).</summary>
     private readonly HashSet<long> _updatedAthletes = [];
 
-    /// <summary>И.6: какие заявки ОБНОВЛЕНЫ, а какие — созданы заново.</summary>
+    /// <summary>Какие заявки ОБНОВЛЕНЫ, а какие — созданы заново.</summary>
     private readonly HashSet<long> _updatedEntries = [];
     private readonly HashSet<long> _newEntries = [];
     private readonly HashSet<long> _created = [];
@@ -60,8 +60,8 @@ public sealed class EntryImport
         var report = new ImportReport();
 
         // Разбор отдаёт выбросы (строки разобрать нельзя — это Error) и предупреждения
-        // (§2.2, строки разбираются и применяются всё равно). Применение добавляет свои
-        // проблемы — порядок отчёта строчный, поэтому сортируем всё вместе (И.4).
+        // (строки разбираются и применяются всё равно). Применение добавляет свои
+        // проблемы — порядок отчёта строчный, поэтому сортируем всё вместе.
         foreach (var i in file.Issues)
         {
             report.Issues.Add(i);
@@ -159,7 +159,7 @@ public sealed class EntryImport
             return false;
         }
 
-        // §1.5: пол спортсмена с листа должен совпадать с полом состязания, если оно не смешанное.
+        // Пол спортсмена с листа должен совпадать с полом состязания, если оно не смешанное.
         if (gender is not null && ev is not null &&
             ev.Gender != Gender.Mixed && ev.Gender != gender)
         {
@@ -187,7 +187,7 @@ public sealed class EntryImport
             : EnterAthlete(r, ev, athlete);
     }
 
-    /// <summary>§2.3: та же пара спортсмен+состязание — выставлены, а не задвоены.</summary>
+    /// <summary>Та же пара спортсмен+состязание — выставлены, а не задвоены.</summary>
     private bool EnterAthlete(EntryRecord r, Event ev, Athlete athlete)
     {
         var existing = _entries.FirstOrDefault(e => e.EventId == ev.Id && e.AthleteId == athlete.Id);
@@ -243,7 +243,7 @@ public sealed class EntryImport
         return true;
     }
 
-    /// <summary>§2.3: участие в эстафете — команда (команда+дисциплина+пол), спортсмен на этап.</summary>
+    /// <summary>Участие в эстафете — команда (команда+дисциплина+пол), спортсмен на этап.</summary>
     private bool EnterRelayMember(EntryRecord r, Event ev, Athlete athlete, long teamId)
     {
         // Смешанная эстафета — команда смешанная; иначе команда того же пола, что спортсмен.
@@ -286,7 +286,7 @@ public sealed class EntryImport
         return true;
     }
 
-    /// <summary>§2.2: строка команды — весь состав сразу. Лишние сверх числа этапов не ставятся.</summary>
+    /// <summary>Строка команды — весь состав сразу. Лишние сверх числа этапов не ставятся.</summary>
     private bool RelayRow(EntryRecord r)
     {
         if (r.Event.Trim().Length == 0)
@@ -336,7 +336,7 @@ public sealed class EntryImport
         var teamId = Team(r.Team, r.TeamRegion)!.Value;
         var relay = FindOrCreateRelayTeam(teamId, Designation(r.RelayDesignation), gender!.Value);
 
-        // §2.3: повторная подача — выставлена, а не задвоена. Если заявка уже была
+        // Повторная подача — выставлена, а не задвоена. Если заявка уже была
         // и строка ничего не изменила — сообщаем об этом.
         var existed = _entries.Any(e => e.EventId == ev.Id && e.RelayTeamId == relay.Id);
         // This sum of counters is a snapshot; if it is the same after the member loop, the row
@@ -362,7 +362,7 @@ public sealed class EntryImport
                 Warning(r, ImportIssueCode.BadGender, p.Gender);
                 continue;
             }
-            // §1.5: a member of the other gender does not run in a single-gender relay; skipped too.
+            // A member of the other gender does not run in a single-gender relay; skipped too.
             if (ev.Gender != Gender.Mixed && g != ev.Gender)
             {
                 _report.Add(r.Line, ImportSeverity.Warning, new RuleViolation(RuleCode.GenderMismatch));
@@ -417,7 +417,7 @@ public sealed class EntryImport
         return existing;
     }
 
-    /// <summary>Этап целиком: состав команды очищается и записывается заново по этапам (§1.5).</summary>
+    /// <summary>Этап целиком: состав команды очищается и записывается заново по этапам.</summary>
     private void SetLeg(Entry entry, int leg, long athleteId)
     {
         // Only the given leg is replaced in memory, but the whole stored line-up is cleared and
@@ -464,7 +464,7 @@ public sealed class EntryImport
     private string RelayName(RelayTeam relay) =>
         _teams.FirstOrDefault(t => t.Id == relay.TeamId)?.Name + " — " + relay.Designation;
 
-    /// <summary>§2.3: номер ИЛИ название, в пределах пола; нет — ошибка строки, разбор идёт дальше.</summary>
+    /// <summary>Номер ИЛИ название, в пределах пола; нет — ошибка строки, разбор идёт дальше.</summary>
     private Resolution ResolveEvent(EntryRecord r, Gender? gender, int? birthYear)
     {
         EventMappingItem? decision = null;
@@ -472,7 +472,7 @@ public sealed class EntryImport
 
         if (r.EventIsNumber)
         {
-            // «Номер игнорируется, если задано название» (§2.1) — здесь названия нет, берём номер.
+            // «Номер игнорируется, если задано название» — здесь названия нет, берём номер.
             if (int.TryParse(text, NumberStyles.None, CultureInfo.InvariantCulture, out var number))
             {
                 var e = _events.FirstOrDefault(x => x.Number == number);
@@ -537,7 +537,7 @@ public sealed class EntryImport
         return t.Length == 0 || Unattached.Contains(t.ToLowerInvariant()) ? null : t;
     }
 
-    /// <summary>Команда ищется по названию (§1.1); новая заводится с регионом с листа.</summary>
+    /// <summary>Команда ищется по названию; новая заводится с регионом с листа.</summary>
     private long? Team(string text, string region)
     {
         var name = TeamName(text);
@@ -557,7 +557,7 @@ public sealed class EntryImport
     }
 
     /// <summary>
-    /// §2.3: спортсмен ищется по фамилии, имени, полу, году и команде; среди подходящих предпочитается
+    /// Спортсмен ищется по фамилии, имени, полу, году и команде; среди подходящих предпочитается
     /// совпавший номер, затем та же команда. Не нашёлся — заводится новый; нашёлся — дополняется пустое.
     /// </summary>
     private Athlete FindOrCreateAthlete(EntryRecord r, PersonRecord p, Gender gender, long? teamId)
@@ -691,7 +691,7 @@ public sealed class EntryImport
                       b.Trim().Replace('ё', 'е').Replace('Ё', 'Е'), StringComparison.CurrentCultureIgnoreCase);
 
     /// <summary>
-    /// Заявочный, сезонный и личный результаты разбираются по виду результата дисциплины (И.2);
+    /// Заявочный, сезонный и личный результаты разбираются по виду результата дисциплины;
     /// заполняются только пустые. Возвращает: проставлено ли что-то.
     /// </summary>
     private bool FillMarks(EntryRecord r, Event ev, Entry entry)

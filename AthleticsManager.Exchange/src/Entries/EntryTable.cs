@@ -288,7 +288,7 @@ public static class EntryTable
                 RelayGender = hasAthlete ? "" : Get(EntryColumn.Gender)
             };
 
-            // The event number is ignored when a name is given (§2.1). "3, 5" yields ["3", "5"],
+            // The event number is ignored when a name is given. "3, 5" yields ["3", "5"],
             // and EventIsNumber records which source was used.
             string eventName = Get(EntryColumn.EventName);
             string eventNumber = eventName.Length > 0 ? "" : Get(EntryColumn.EventNumber);
