@@ -34,7 +34,7 @@ namespace AthleticsManager.Exchange.Entries
         public static EntryFile Parse(IReadOnlyList<CsvLine> lines)
         {
             var file = new EntryFile();
-            var out_ = file.Records;
+            var records = file.Records;
 
             foreach (var line in lines.Where(l => !l.IsBlank))
             {
@@ -43,7 +43,7 @@ namespace AthleticsManager.Exchange.Entries
                     case "A":
                         // Fields beyond the end of a short line are read through the indexer, so
                         // the line may carry fewer than eleven columns.
-                        out_.Add(new EntryRecord
+                        records.Add(new EntryRecord
                         {
                             Line = line.Number,
                             Athlete = new PersonRecord { LastName = line[1], FirstName = line[2], Gender = line[3], License = line[8] },
@@ -86,7 +86,7 @@ namespace AthleticsManager.Exchange.Entries
                             if (last is null || (last.LastName == "" && last.FirstName == "")) relay.RelayMembers.RemoveAt(relay.RelayMembers.Count - 1);
                             else break;
                         }
-                        out_.Add(relay);
+                        records.Add(relay);
                         break;
                     default:
                         // Lines of any other type are recorded as errors and the rest of the file
@@ -139,8 +139,8 @@ namespace AthleticsManager.Exchange.Entries
                         // not filled.
                         for (int leg = 1; leg <= RelayGroups; leg++)
                         {
-                            if (members.TryGetValue(leg, out var id) && d.Athletes.FirstOrDefault(x => x.Id == id) is { } a2)
-                                fields.AddRange(new[] { a2.Bib, a2.LastName, a2.FirstName, Code(a2.Gender) });
+                            if (members.TryGetValue(leg, out var id) && d.Athletes.FirstOrDefault(x => x.Id == id) is { } member)
+                                fields.AddRange(new[] { member.Bib, member.LastName, member.FirstName, Code(member.Gender) });
                             else
                                 fields.AddRange(new[] { "", "", "", "" });
                         }
