@@ -124,9 +124,9 @@ namespace AthleticsManager.Exchange.Entries
             string right = new string(s.Substring(comma + 1).TakeWhile(char.IsDigit).ToArray());
             // These are the positions just outside the digit runs; for "100,200" they fall before
             // the start and past the end, leaving nothing attached.
-            int af = comma - left.Length - 1, at = comma + right.Length + 1;
-            bool beforeIsNumber = af >= 0 && char.IsLetterOrDigit(s[af]);
-            bool afterIsWord    = at < s.Length && char.IsLetter(s[at]);
+            int before = comma - left.Length - 1, after = comma + right.Length + 1;
+            bool beforeIsNumber = before >= 0 && char.IsLetterOrDigit(s[before]);
+            bool afterIsWord    = after < s.Length && char.IsLetter(s[after]);
 
             // Two distances with nothing attached on either side are a list, not a number.
             if (Distances.Contains(left) && Distances.Contains(right) && !beforeIsNumber && !afterIsWord
