@@ -194,10 +194,10 @@ public sealed class EntryImport
         if (existing is null)
         {
             // Правила соревнований могут запретить заявку — отказ.
-            var no = CompetitionRules.CanEnter(athlete, ev, _entries);
-            if (no is not null)
+            var violation = CompetitionRules.CanEnter(athlete, ev, _entries);
+            if (violation is not null)
             {
-                Error(r, no);
+                Error(r, violation);
                 return false;
             }
 
@@ -389,10 +389,10 @@ public sealed class EntryImport
         if (existing is null)
         {
             // Правила соревнований могут запретить и заявку команды.
-            var no = CompetitionRules.CanEnter(relay, ev, _entries);
-            if (no is not null)
+            var violation = CompetitionRules.CanEnter(relay, ev, _entries);
+            if (violation is not null)
             {
-                Error(r, no);
+                Error(r, violation);
                 return null;
             }
 
