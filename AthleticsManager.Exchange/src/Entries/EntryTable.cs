@@ -157,7 +157,7 @@ public static class EntryTable
 
     /// <summary>The column a header stands for; null when this tool does not know it.</summary>
     public static EntryColumn? Recognize(string header)
-        => Aliases.TryGetValue(HeaderKey(header), out var c) && c != EntryColumn.Skip ? (EntryColumn?)c : null;
+        => Aliases.TryGetValue(HeaderKey(header), out var c) && c != EntryColumn.Skip ? c : null;
 
     /// <summary>
     /// Whether a line is the header of a flat table, and what its columns mean; null when
