@@ -94,8 +94,8 @@ public sealed partial class FieldEntryViewModel : ObservableObject
         var performances = data.PerformancesOf(round)
             .Where(r => r.HeatId is { } hid
                && (heatId is null || hid == heatId))
-            .OrderBy(w => heatNumbers[w.HeatId!.Value])
-            .ThenBy(y => y.Lane ?? int.MaxValue)
+            .OrderBy(p => heatNumbers[p.HeatId!.Value])
+            .ThenBy(p => p.Lane ?? int.MaxValue)
             .ToList();
         if (performances.Count == 0)
         {
@@ -110,7 +110,7 @@ public sealed partial class FieldEntryViewModel : ObservableObject
             // No slot yet some OK performance is still in at the top height: the round is not
             // over, the bar must go up first.
             if (IsVertical
-                && performances.Any(by => by.Status == ResultStatus.OK && !IsOut(by)))
+                && performances.Any(p => p.Status == ResultStatus.OK && !IsOut(p)))
             {
                 NeedsHeight = true;
                 // Suggests 50 above the highest height so far in the stored mark units; with no

@@ -405,9 +405,9 @@ public sealed partial class ProgramViewModel : ObservableObject
         // First throws if the round no longer exists, so the row must belong to the current data.
         var round = Data.Rounds.First(r => r.Id == row.RoundId);
         if (!TryParseStart(row.Date, row.Time, round.StartTime, out var start,
-                out var bad, out var timeBad))
+                out var dateBad, out var timeBad))
         {
-            if (bad)
+            if (dateBad)
             {
                 row.SetError(nameof(RoundItemVm.Date), Strings.Error_Date);
             }

@@ -20,11 +20,11 @@ public sealed partial class ProtocolItemVm : ObservableObject
 /// Befüllung und Auswertung siehe <see cref="ProtocolsViewModel"/>.</summary>
 public sealed partial class ColumnVm : ObservableObject
 {
-    private readonly ProtocolsViewModel om;
+    private readonly ProtocolsViewModel _owner;
 
     public ColumnVm(ProtocolsViewModel owner)
     {
-        om = owner;
+        _owner = owner;
         Key = "";
         // Backing fields are set directly, so construction raises no change handlers and never
         // calls ColumnsEdited.
@@ -47,11 +47,11 @@ public sealed partial class ColumnVm : ObservableObject
     private string _width;
 
     /// <summary>Jede Zeilenänderung wird dem Besitzer gemeldet.</summary>
-    partial void OnVisibleChanged(bool value) => om.ColumnsEdited();
+    partial void OnVisibleChanged(bool value) => _owner.ColumnsEdited();
     /// <summary>
     /// A setter skips its handler when the new value equals the old one, so the owner is told only
     /// of real changes.
     /// </summary>
-    partial void OnHeaderChanged(string value) => om.ColumnsEdited();
-    partial void OnWidthChanged(string value) => om.ColumnsEdited();
+    partial void OnHeaderChanged(string value) => _owner.ColumnsEdited();
+    partial void OnWidthChanged(string value) => _owner.ColumnsEdited();
 }

@@ -634,10 +634,10 @@ public sealed partial class ResultsViewModel : ObservableObject
         }
 
         // The random source is created before the run, so the seeding step uses one fixed source.
-        var seed = _session.RandomFactory();
+        var random = _session.RandomFactory();
         if (_session.Run(string.Format(CultureInfo.CurrentCulture, Strings.Action_Seed,
                 Data.EventOf(next).Name + " — " + next.Name),
-                w => SeedingOperations.Seed(w, next.Id, seed)))
+                w => SeedingOperations.Seed(w, next.Id, random)))
         {
             // The next round is shown only when seeding succeeded.
             _program.Select(next.Id, ProgramTab.Seeding);
