@@ -489,11 +489,11 @@ public sealed partial class AthletesViewModel : ObservableObject
         var data = Data;
         // Athletes with no team are counted under key -1, the same id as the "unattached"
         // pseudo-row. Id 0 is the "all teams" row and gets the total count instead.
-        var counts = data.Athletes.GroupBy(a => a.TeamId ?? -1).ToDictionary(g => g.Key, g => g.Count());
+        var counts = data.Athletes.GroupBy(a => a.TeamId ?? TeamRowVm.Unattached).ToDictionary(g => g.Key, g => g.Count());
         var items = new List<(long Id, string Name, Team? Team)>
         {
-            (0, Resources.Strings.Filter_AllTeams, null),
-            (-1, Resources.Strings.Team_Unattached, null),
+            (TeamRowVm.AllTeams, Resources.Strings.Filter_AllTeams, null),
+            (TeamRowVm.Unattached, Resources.Strings.Team_Unattached, null),
         };
         // Teams are sorted by Russian culture rules, ignoring case, so that Cyrillic names sort
         // alphabetically and not by code point.
@@ -521,7 +521,7 @@ public sealed partial class AthletesViewModel : ObservableObject
                 row.ShortName = i.Team?.ShortName ?? "";
                 row.Region = i.Team?.Region ?? "";
             });
-            row.Athletes = i.Id == 0 ? data.Athletes.Count : counts.TryGetValue(i.Id, out var count) ? count : 0;
+            row.Athletes = i.Id == TeamRowVm.AllTeams ? data.Athletes.Count : counts.TryGetValue(i.Id, out var count) ? count : 0;
             row.Relays = string.Join(" · ", data.RelayTeams
                 .Where(r => r.TeamId == i.Id)
                 .GroupBy(r => r.Gender)
@@ -541,10 +541,10 @@ public sealed partial class AthletesViewModel : ObservableObject
         var search = Search.Trim();
         // Team id 0 means all teams, -1 means only athletes without a team, and a positive id
         // means that team.
-        var team = SelectedTeam?.Id ?? 0;
+        var team = SelectedTeam?.Id ?? TeamRowVm.AllTeams;
         var items = data.Athletes
             .Where(a => GenderFilter is not { } gender || a.Gender == gender)
-            .Where(a => team != -1 || a.TeamId is null)
+            .Where(a => team != TeamRowVm.Unattached || a.TeamId is null)
             .Where(a => team <= 0 || a.TeamId == team)
             .Where(a => EventFilter == 0 || entriesByAthlete[a.Id].Any(e => e.EventId == EventFilter))
             .Where(a => BirthYearFilter is not { } year || a.EffectiveBirthYear == year)
@@ -1106,7 +1106,7 @@ public sealed partial class AthletesViewModel : ObservableObject
     {
         // Dropping athletes on "all teams" does nothing. Dropping them on "unattached" clears
         // their team.
-        if (team.Id == 0 || athleteIds.Count == 0)
+        if (team.Id == TeamRowVm.AllTeams || athleteIds.Count == 0)
         {
             return;
         }
@@ -1166,7 +1166,7 @@ public sealed partial class AthletesViewModel : ObservableObject
             GenderFilter = null;
             EventFilter = 0;
             BirthYearFilter = null;
-            SelectedTeam = Teams.FirstOrDefault(t => t.Id == 0);
+            SelectedTeam = Teams.FirstOrDefault(t => t.Id == TeamRowVm.AllTeams);
         }
 
         if (Athletes.FirstOrDefault(r => r.Id == athleteId) is { } row)
