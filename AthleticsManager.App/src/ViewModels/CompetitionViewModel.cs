@@ -194,8 +194,7 @@ public sealed partial class CompetitionViewModel : EditableRow
     {
         // A new judge row is not saved here; Save drops rows whose name and role are both blank,
         // so the empty row exists only on screen until something is typed.
-        var judge = new JudgeRowVm(this);
-        Judges.Add(judge);
+        Judges.Add(new JudgeRowVm(this));
     }
 
     /// <summary>Removes a judge from the table and saves the competition.</summary>

@@ -352,10 +352,9 @@ public sealed partial class ResultsViewModel : ObservableObject
         Mark? mark = null;
         if (text.Length > 0)
         {
-            var parsed = default(Mark);
             // An invalid mark is never committed: the text stays in the cell with a hint and the
             // store is left unchanged.
-            if (!MarkFormat.TryParse(text, MarkKind, out parsed))
+            if (!MarkFormat.TryParse(text, MarkKind, out var parsed))
             {
                 row.SetError("Mark", Texts.MarkHint(MarkKind));
                 return;
