@@ -34,8 +34,7 @@ public sealed class RecordRowVm : EditableRow
     { _owner = owner; _code = ""; _mark = ""; _holder = ""; }
     /// <summary>
     /// Every setter routes through Edit with the owner's save, so a single keystroke-level change
-    /// rewrites the event's whole record set; Edit is not shown, so whether an unchanged value
-    /// skips the save is not stated here.
+    /// rewrites the event's whole record set.
     /// </summary>
     public string Code { get => _code; set => Edit(ref _code, value, _owner.SaveRecords); }
     public string Mark { get => _mark; set => Edit(ref _mark, value, _owner.SaveRecords); }

@@ -102,7 +102,7 @@ public sealed partial class ProtocolsViewModel : ObservableObject
     partial void OnSelectedTemplateChanged(ProtocolTemplate? value)
     {
         // Editing is a clone, so edits never touch the library instance until Save. BuiltIn is
-        // copied back by hand because the shown code does not rely on Clone to carry it.
+        // copied back by hand because Clone does not carry it.
         Editing = value?.Clone();
         if (Editing is not null && value is not null)
             Editing.BuiltIn = value.BuiltIn;

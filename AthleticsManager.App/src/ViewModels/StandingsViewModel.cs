@@ -17,7 +17,7 @@ using CommunityToolkit.Mvvm.Input;
 namespace AthleticsManager.App.ViewModels;
 
 /// <summary>
-/// The standings of a single Round: who advances, in what order, and why (§4.3.4, §7.2.1, §7.4).
+/// The standings of a single Round: who advances, in what order, and why.
 /// </summary>
 public sealed partial class StandingsViewModel : ObservableObject
 {
@@ -50,12 +50,12 @@ public sealed partial class StandingsViewModel : ObservableObject
     }
 
     // Column setup is decided per open (combined vs. detail, final vs. progression); the
-    // rows themselves come from typed view models, bound directly (§5.5).
+    // rows themselves come from typed view models, bound directly.
     public ObservableCollection<StandingRowVm> Rows { get; }
 
     public ObservableCollection<CombinedRowVm> CombinedRows { get; }
     public ObservableCollection<CrossTeamRowVm> CrossTeams { get; }
-    /// <summary>The combined standing's discipline columns, in discipline order (§4.1.4) — the
+    /// <summary>The combined standing's discipline columns, in discipline order — the
     /// GridView builds one column per entry as data arrives.</summary>
     public ObservableCollection<string> DisciplineNames { get; }
 
@@ -123,10 +123,10 @@ public sealed partial class StandingsViewModel : ObservableObject
                 {
                     AthleteId = e.AthleteId,
                     // Out-of-competition entries stand after every placed entry; abandoned or
-                    // invalidated entries have no place at all, not "the last place" (37 §3).
+                    // invalidated entries have no place at all, not "the last place".
                     PlaceKey = e.OutOfCompetition ? int.MaxValue : line.Place ?? int.MaxValue,
                     BibKey = Texts.BibKey(Texts.Bib(d, e)),
-                    // Statused performances stand after every would-be mark (37 §12).
+                    // Statused performances stand after every would-be mark.
                     MarkKey = line.Status == ResultStatus.OK ? Texts.MarkKey(line.Mark) : long.MaxValue,
                     HeatKey = line.HeatNumber ?? int.MaxValue,
                     Place = e.OutOfCompetition
@@ -167,7 +167,7 @@ public sealed partial class StandingsViewModel : ObservableObject
 
     private void FillCombined(CompetitionData d, Event ev)
     {
-        // Columns in discipline order (§4.1.4).
+        // Columns in discipline order.
         var names = d.RoundsOf(ev).ToList().Select(r => r.Name).ToList();
         // Columns are rebuilt and ColumnsChanged raised only when the discipline names differ, so
         // repeated refreshes of the same event keep the existing GridView columns.
@@ -183,7 +183,7 @@ public sealed partial class StandingsViewModel : ObservableObject
             {
                 AthleteId = s.Entry.AthleteId,
                 PlaceKey = s.Place ?? int.MaxValue,
-                // total desc; ranking over the totals already decided the order (§7.2.6)
+                // total desc; ranking over the totals already decided the order
                 TotalKey = -s.Total,
                 Place = s.Entry.OutOfCompetition
                     ? AthleticsManager.App.Resources.Strings.Standings_OutOfCompetition
@@ -219,7 +219,7 @@ public sealed partial class StandingsViewModel : ObservableObject
     }
 }
 
-/// <summary>A team-score table (37 §5.4): either field + track, or age group.</summary>
+/// <summary>A team-score table: either field + track, or age group.</summary>
 public sealed class TeamScoreTableVm
 {
     public string Title { get; init; } = "";
