@@ -142,15 +142,15 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
             {
                 Size = small + 0.5, Bold = true, Align = ColumnAlign.Center
             });
-        var left2 = new List<ReportBlock>();
+        var lowerLeft = new List<ReportBlock>();
         if (t.ShowRecords && ev != null)
         {
             var records = d.RecordsOf(ev).Select(r =>
                 $"{r.Code}  {Texts.Mark(r.Mark, format)}  {r.Holder}".Trim()).ToList();
             if (records.Count > 0)
-                left2.Add(new TextBlock(string.Join("\n", records)) { Size = small });
+                lowerLeft.Add(new TextBlock(string.Join("\n", records)) { Size = small });
         }
-        var right2 = new List<ReportBlock>();
+        var lowerRight = new List<ReportBlock>();
         if (t.ShowStages && stages.Count > 0)
         {
             var table = new ReportTable { Borders = false, FontSize = small }
@@ -160,7 +160,7 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
             foreach (var s in stages)
                 table.Row(s.Name.ToLower(Ru), s.StartTime?.ToString("dd.MM.yyyy", Ru) ?? "",
                     s.StartTime is { TimeOfDay.TotalMinutes: > 0 } st ? st.ToString("H:mm", Ru) : "");
-            right2.Add(table);
+            lowerRight.Add(table);
         }
         if (t.ShowWeather)
         {
@@ -168,11 +168,11 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
             var weather = stages.Where(r => r.Weather.Trim().Length > 0).Select(r => r.Weather.Trim())
                 .Distinct().ToList();
             if (weather.Count > 0)
-                right2.Add(new TextBlock(string.Join("; ", weather))
+                lowerRight.Add(new TextBlock(string.Join("; ", weather))
                     { Size = small, Align = ColumnAlign.Right });
         }
         part.Add(new ColumnsBlock()
-            .Column(1.3, left2.ToArray()).Column(3, center.ToArray()).Column(1.3, right2.ToArray()));
+            .Column(1.3, lowerLeft.ToArray()).Column(3, center.ToArray()).Column(1.3, lowerRight.ToArray()));
         part.Add(new SpacerBlock(4));
     }
 
@@ -360,7 +360,7 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
                 if (l.Status != ResultStatus.OK || l.Mark is not { } m) continue;
                 // Best keeps the best valid mark over all rounds. Lines with a non-OK status or no
                 // mark leave it as it was.
-                if (line.Best is not { } note || m.IsBetterThan(note)) line.Best = m;
+                if (line.Best is not { } best || m.IsBetterThan(best)) line.Best = m;
             }
         }
         var result = new List<ResultLine>();
@@ -376,10 +376,10 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
             var next = i + 1 < rounds.Count ? rounds[i + 1] : null;
             // An entry counts in this round only if it has no performance in the next round.
             // Entries already placed from a later round are skipped, so each athlete appears once.
-            var lines2 = s.Lines.Where(l => !done.Contains(l.Performance.EntryId) &&
+            var roundLines = s.Lines.Where(l => !done.Contains(l.Performance.EntryId) &&
                 (next == null || !d.PerformancesOf(next).Any(p => p.EntryId == l.Performance.EntryId)))
                 .ToList();
-            var placed = lines2.Where(l => l.Place != null).ToList();
+            var placed = roundLines.Where(l => l.Place != null).ToList();
             for (var k = 0; k < placed.Count; k++)
             {
                 // Tied places share the number of the first tied line. Two lines tied at heat
@@ -393,8 +393,8 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
             // The offset grows by the number of placed lines, not by distinct places, so a tie
             // leaves a gap in the numbering that follows.
             place += placed.Count;
-            unplaced.AddRange(lines2.Where(l => l.Place == null).Select(l => lines[l.Performance.EntryId]));
-            foreach (var x in lines2) done.Add(x.Performance.EntryId);
+            unplaced.AddRange(roundLines.Where(l => l.Place == null).Select(l => lines[l.Performance.EntryId]));
+            foreach (var x in roundLines) done.Add(x.Performance.EntryId);
         }
         // Unplaced lines with a mark come first, best mark first: the key is negated when a higher
         // mark is better. Lines with no mark go last.
@@ -534,8 +534,8 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
                     columns.Add((new(c.Header, c.Width, ColumnAlign.Right),
                         (l, _) => l.Rounds.TryGetValue(last.Id, out var s)
                             ? LineResult(s) : "", true));
-                    if (t.Shows("wind") && HasWind(ev, last) && t.Column("wind") is { } w2)
-                        columns.Add((new(w2.Header, w2.Width, ColumnAlign.Right),
+                    if (t.Shows("wind") && HasWind(ev, last) && t.Column("wind") is { } bestWind)
+                        columns.Add((new(bestWind.Header, bestWind.Width, ColumnAlign.Right),
                             (l, _) => l.Rounds.TryGetValue(last.Id, out var s)
                                 ? LineWind(s) : "", true));
                     break;
