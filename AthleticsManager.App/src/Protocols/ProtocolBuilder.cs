@@ -775,14 +775,14 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
         var number = 0;
         foreach (var heat in heats)
         {
-            var entries = d.PerformancesOf(round).Where(p => p.HeatId == heat.Id)
+            var performances = d.PerformancesOf(round).Where(p => p.HeatId == heat.Id)
                 .OrderBy(p => p.Lane ?? int.MaxValue).ToList();
-            if (entries.Count == 0) continue;
+            if (performances.Count == 0) continue;
             // Number counts only the performances placed in heats. It becomes the participant
             // count in the footer.
-            number += entries.Count;
+            number += performances.Count;
             // в результатах бега — по месту в забеге, затем по дорожке
-            if (!start && !field) entries = entries
+            if (!start && !field) performances = performances
                 .OrderBy(p => lines.TryGetValue(p.Id, out var s) ? s.HeatPlace ?? int.MaxValue : int.MaxValue)
                 .ThenBy(p => p.Lane ?? int.MaxValue).ToList();
             var label = string.Format(Ru, field ? Strings.Protocol_Flight : Strings.Protocol_Heat, heat.Number);
@@ -791,21 +791,21 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
             if (heats.Count > 1 || !start) part.Add(new TextBlock(label) { Bold = true, SpaceBeforePt = 6, SpaceAfterPt = 2 });
             var table = new ReportTable();
             foreach (var col in columns) table.Columns.Add(col.Item1);
-            foreach (var entry in entries)
+            foreach (var performance in performances)
             {
-                var athlete = AthleteOf(EntryOf(entry));
+                var athlete = AthleteOf(EntryOf(performance));
                 if (ev.IsRelay)
                 {
-                    var members = MembersOf(EntryOf(entry));
+                    var members = MembersOf(EntryOf(performance));
                     var span = Math.Max(1, members.Count);
                     table.Add(new ReportRow(columns.Select(c => c.Item3
-                        ? new ReportCell(c.Item2(entry, null)) { RowSpan = span }
-                        : new ReportCell(c.Item2(entry, members.FirstOrDefault())))));
+                        ? new ReportCell(c.Item2(performance, null)) { RowSpan = span }
+                        : new ReportCell(c.Item2(performance, members.FirstOrDefault())))));
                     foreach (var m in members.Skip(1))
                         table.Add(new ReportRow(columns.Where(c => !c.Item3)
-                            .Select(c => new ReportCell(c.Item2(entry, m)))));
+                            .Select(c => new ReportCell(c.Item2(performance, m)))));
                 }
-                else table.Add(new ReportRow(columns.Select(c => new ReportCell(c.Item2(entry, athlete)))));
+                else table.Add(new ReportRow(columns.Select(c => new ReportCell(c.Item2(performance, athlete)))));
             }
             part.Add(table);
         }
