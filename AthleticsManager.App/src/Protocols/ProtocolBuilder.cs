@@ -652,7 +652,7 @@ public sealed class ProtocolBuilder(CompetitionData d, MarkFormatOptions format)
             row.AddRange(line.Disciplines.Select(l => LineResult(l, withPoints: true)));
             row.Add(line.Total.ToString(Ru));
             if (t.Shows("achieved"))
-                row.Add(AchievedRank(ev, Mark.Points((long)line.Total)));
+                row.Add(AchievedRank(ev, Mark.Points(line.Total)));
             table.Row(row.ToArray());
         }
         var part = NewPart(report, t, ev.Name, table.Columns.Sum(c => c.WidthCm));
