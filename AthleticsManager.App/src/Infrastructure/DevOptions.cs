@@ -19,8 +19,7 @@ public sealed class DevOptions
         var opts = new DevOptions { Offscreen = Environment.GetEnvironmentVariable("AM_OFFSCREEN") == "1" };
         for (var i = 0; i < args.Length; i++)
         {
-            var isSnapshotPath = args[i] == "--snapshot" && i + 1 < args.Length;
-            if (isSnapshotPath)
+            if (args[i] == "--snapshot" && i + 1 < args.Length)
                 opts.SnapshotDirectory = args[++i];
             else if (args[i] == "--snapshot-delay" && i + 1 < args.Length)
             {
