@@ -67,9 +67,9 @@ public partial class SeedingView : UserControl
         // Three conditions must all hold: editing allowed, a "seed" or "slot" payload, and a
         // LaneSlotVm under the pointer; otherwise the cursor shows no drop and no row is
         // highlighted.
-        var basics = (Vm?.CanEdit ?? false) && Dnd.Get(e, new[] { "seed", "slot" }) is not null && Dnd.DataUnder<LaneSlotVm>(e) is not null;
-        e.Effects = basics ? DragDropEffects.Move : DragDropEffects.None;
-        Highlight(basics ? ItemUnder(e) : null);
+        var canDrop = (Vm?.CanEdit ?? false) && Dnd.Get(e, new[] { "seed", "slot" }) is not null && Dnd.DataUnder<LaneSlotVm>(e) is not null;
+        e.Effects = canDrop ? DragDropEffects.Move : DragDropEffects.None;
+        Highlight(canDrop ? ItemUnder(e) : null);
         e.Handled = true;
     }
 
@@ -145,7 +145,7 @@ public partial class SeedingView : UserControl
             return;
         }
 
-        var (dr, dl) = key switch
+        var (laneDelta, heatDelta) = key switch
         {
             Key.Up => (-1, 0),
             Key.Down => (1, 0),
@@ -153,7 +153,7 @@ public partial class SeedingView : UserControl
             Key.Right => (0, 1),
             _ => (0, 0)
         };
-        if (dr == 0 && dl == 0)
+        if (laneDelta == 0 && heatDelta == 0)
         {
             return;
         }
@@ -161,7 +161,7 @@ public partial class SeedingView : UserControl
         // Marked handled before the shift, so the ListBox does not also move its own selection
         // even when Shift returns null.
         e.Handled = true;
-        var target = vm.Shift(slot, dr, dl);
+        var target = vm.Shift(slot, laneDelta, heatDelta);
         if (target == null)
         {
             return;
