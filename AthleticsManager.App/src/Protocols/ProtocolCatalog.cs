@@ -102,7 +102,7 @@ public static class ProtocolCatalog
             t => { t.Rounds = RoundsLayout.FinalOnly; t.Column(Bib)!.Visible = true; }),
         Make("start", ProtocolKind.StartList, S.Template_StartList, S.Protocol_TitleStart,
             t => t.ShowRecords = true),
-        Make(Round, ProtocolKind.RoundResults, S.Template_RoundResults, S.Protocol_TitleRound),
+        Make("round", ProtocolKind.RoundResults, S.Template_RoundResults, S.Protocol_TitleRound),
         Make("participants", ProtocolKind.Participants, S.Template_Participants,
             S.Protocol_TitleParticipants,
             t => { t.NameStyle = NameStyle.Full;
