@@ -32,7 +32,7 @@ public static class UndoLog
         {
             List<string> cols = c.Query<string>(
                 "SELECT name FROM pragma_table_info(@table) ORDER BY cid;", new { table = t }, tx).ToList();
-            string t2 = Quote(t);
+            string quotedTable = Quote(t);
 
             // Dropping first lets this run again after a schema change, so the triggers pick up
             // the current column list.
@@ -43,9 +43,9 @@ public static class UndoLog
             // Row ids are preserved deliberately, so the inverse of a delete brings a row
             // back under its old id.
             c.Execute($@"
-CREATE TRIGGER undo_{t}_insert AFTER INSERT ON {t2} WHEN (SELECT recording FROM undo_state WHERE id = 1) IS NOT NULL
+CREATE TRIGGER undo_{t}_insert AFTER INSERT ON {quotedTable} WHEN (SELECT recording FROM undo_state WHERE id = 1) IS NOT NULL
 BEGIN
-    INSERT INTO undo_step (action_id, sql) VALUES ((SELECT recording FROM undo_state WHERE id = 1), 'DELETE FROM {Escape(t2)} WHERE rowid = ' || new.rowid);
+    INSERT INTO undo_step (action_id, sql) VALUES ((SELECT recording FROM undo_state WHERE id = 1), 'DELETE FROM {Escape(quotedTable)} WHERE rowid = ' || new.rowid);
 END;", null, tx);
 
             // quote() renders each old value as an SQL literal, so the stored UPDATE restores it
@@ -55,19 +55,19 @@ END;", null, tx);
             // NULLs as equal, so a no-op update leaves no step.
             string changed = string.Join(" OR ", cols.Select(col => $"old.{Quote(col)} IS NOT new.{Quote(col)}"));
             c.Execute($@"
-CREATE TRIGGER undo_{t}_update AFTER UPDATE ON {t2} WHEN (SELECT recording FROM undo_state WHERE id = 1) IS NOT NULL AND ({changed})
+CREATE TRIGGER undo_{t}_update AFTER UPDATE ON {quotedTable} WHEN (SELECT recording FROM undo_state WHERE id = 1) IS NOT NULL AND ({changed})
 BEGIN
     INSERT INTO undo_step (action_id, sql) VALUES ((SELECT recording FROM undo_state WHERE id = 1),
-        'UPDATE {Escape(t2)} SET ' || {setClause} || ' WHERE rowid = ' || new.rowid);
+        'UPDATE {Escape(quotedTable)} SET ' || {setClause} || ' WHERE rowid = ' || new.rowid);
 END;", null, tx);
 
             string columns = string.Join(", ", cols.Select(Quote));
             string values = string.Join(" || ', ' || ", cols.Select(col => $"quote(old.{Quote(col)})"));
             c.Execute($@"
-CREATE TRIGGER undo_{t}_delete AFTER DELETE ON {t2} WHEN (SELECT recording FROM undo_state WHERE id = 1) IS NOT NULL
+CREATE TRIGGER undo_{t}_delete AFTER DELETE ON {quotedTable} WHEN (SELECT recording FROM undo_state WHERE id = 1) IS NOT NULL
 BEGIN
     INSERT INTO undo_step (action_id, sql) VALUES ((SELECT recording FROM undo_state WHERE id = 1),
-        'INSERT INTO {Escape(t2)} (rowid, {Escape(columns)}) VALUES (' || old.rowid || ', ' || {values} || ')');
+        'INSERT INTO {Escape(quotedTable)} (rowid, {Escape(columns)}) VALUES (' || old.rowid || ', ' || {values} || ')');
 END;", null, tx);
         }
     }
