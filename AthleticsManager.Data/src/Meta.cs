@@ -17,7 +17,7 @@ internal static class Meta
     {
         // Missing keys fall back to empty strings, null dates, default settings and empty judge
         // lists, so a database that predates a key still loads without error.
-        var c = new Competition
+        return new Competition
         {
             Name = m.TryGetValue("name", out var name) ? name : "",
             Location = m.TryGetValue("location", out var loc) ? loc : "",
@@ -45,7 +45,6 @@ internal static class Meta
             LogoRight = m.TryGetValue("logo_right", out var lr) && lr.Length > 0 ? Convert.FromBase64String(lr) : null,
             ProtocolTemplates = Get(m, "protocol_templates"),
         };
-        return c;
     }
 
     /// <summary>

@@ -100,12 +100,11 @@ END;", null, tx);
 
         // The first edit after an undo severs the redo future - the standard linear history.
         c.Execute("DELETE FROM undo_action WHERE kind = 'redo';", transaction: tx);
-        int max = MaxActions;
         // Keeps only the newest MaxActions undo actions; for example, the 501st action pushes out
         // the oldest one.
         c.Execute(@"DELETE FROM undo_action WHERE kind = 'undo' AND id NOT IN
                     (SELECT id FROM undo_action WHERE kind = 'undo' ORDER BY id DESC LIMIT @max);",
-            new { max = max }, tx);
+            new { max = MaxActions }, tx);
     }
 
     /// <summary>What the next undo or redo would name, or null if that stack is empty.</summary>
