@@ -335,7 +335,7 @@ public sealed class StoreWriter
             Run("DELETE FROM split WHERE performance_id = @Id;", new { p.Id });
             // Split sequence numbers start at 1, in list order.
             for (var i = 0; i < p.SplitsMs.Count; i++)
-                Run("INSERT INTO split (performance_id, seq, ms) VALUES (@id, @seq, @ms);", new { id = p.Id, seq = i + 1, ms = (long)p.SplitsMs[i] });
+                Run("INSERT INTO split (performance_id, seq, ms) VALUES (@id, @seq, @ms);", new { id = p.Id, seq = i + 1, ms = p.SplitsMs[i] });
         }
     }
 }

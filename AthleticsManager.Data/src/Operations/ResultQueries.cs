@@ -62,7 +62,7 @@ namespace AthleticsManager.Data.Operations
                 ev.IsRelay, d.Competition.Settings.Scoring);
             // The key is unboxed as long, so this throws if a scoring line's key is not a long
             // entry id.
-            return scored.ToDictionary(s => (long)(object)s.Line.Key!, s => s.Points);
+            return scored.ToDictionary(s => (long)s.Line.Key!, s => s.Points);
         }
 
         // Wertungstabellen je Geschlecht; Wettbewerbe, deren Punkte nicht berechnet werden können,
