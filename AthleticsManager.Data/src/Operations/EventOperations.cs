@@ -47,9 +47,9 @@ public static class EventOperations
         // assigned on insert.
         w.InsertEvent(ev);
         var settings = d.Competition.Settings;
-        if (ev.Discipline == Discipline.Combined && ev.CombinedType is { } c2)
+        if (ev.Discipline == Discipline.Combined && ev.CombinedType is { } combinedType)
         {
-            var discs = CombinedEventDefinitions.Disciplines(c2);
+            var discs = CombinedEventDefinitions.Disciplines(combinedType);
             for (var i = 0; i < discs.Count; i++)
             {
                 w.InsertRound(RoundDefaults.Create(ev, i + 1, discs.Count, discs[i].Name, settings, discs[i].Code));
@@ -133,9 +133,9 @@ public static class EventOperations
             {
                 w.DeleteRound(r.Id);
             }
-            if (newCombined is { } c2)
+            if (newCombined is { } combinedType)
             {
-                var discs = CombinedEventDefinitions.Disciplines(c2);
+                var discs = CombinedEventDefinitions.Disciplines(combinedType);
                 for (var i = 0; i < discs.Count; i++)
                 {
                     w.InsertRound(RoundDefaults.Create(ev, i + 1, discs.Count, discs[i].Name, d.Competition.Settings, discs[i].Code));
