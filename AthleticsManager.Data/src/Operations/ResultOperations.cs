@@ -187,7 +187,7 @@ public static class ResultOperations
     public static int RemoveHeight(StoreWriter w, long roundId, Mark height)
     {
         // Ids are gathered first because each call below loads and writes the store again.
-        var performances = w.Load().Performances
+        var performanceIds = w.Load().Performances
             .Where(p => p.RoundId == roundId &&
                         p.VerticalAttempts.Any(h => h.Mark.Value == height.Value))
             .Select(p => p.Id)
@@ -195,10 +195,10 @@ public static class ResultOperations
 
         // Each call can refuse the series left after the removal, which stops the loop with
         // earlier performances already written.
-        foreach (long id in performances)
+        foreach (long id in performanceIds)
             SetHeightAttempts(w, id, height, null);
 
-        return performances.Count;
+        return performanceIds.Count;
     }
 
     /// <summary>
