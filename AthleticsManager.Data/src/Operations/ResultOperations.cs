@@ -151,7 +151,7 @@ public static class ResultOperations
     {
         Performance p = Get(w.Load(), performanceId);
         // A null ruling is read as an empty one, which removes the height below.
-        string a = RoundQueries.NormalizeHeightAttempts(attempts ?? "");
+        string normalized = RoundQueries.NormalizeHeightAttempts(attempts ?? "");
 
         // Heights are matched by value, so an entry at the same height is replaced, never
         // duplicated.
@@ -159,8 +159,8 @@ public static class ResultOperations
             .Where(h => h.Mark.Value != height.Value)
             .ToList();
 
-        if (a.Length > 0)
-            heights.Add((height, a));
+        if (normalized.Length > 0)
+            heights.Add((height, normalized));
 
         // The whole series judged together, and reported as a rule violation.
         try { _ = new VerticalSeries(heights); }
