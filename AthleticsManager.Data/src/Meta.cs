@@ -77,7 +77,7 @@ internal static class Meta
         yield return ("judges", JsonSerializer.Serialize(c.Judges));
         // A null logo is stored as an empty string, which ToCompetition reads back as null.
         yield return ("logo_left", c.LogoLeft is { } l ? Convert.ToBase64String(l) : "");
-        yield return ("logo_right", c.LogoRight is { } r2 ? Convert.ToBase64String(r2) : "");
+        yield return ("logo_right", c.LogoRight is { } r ? Convert.ToBase64String(r) : "");
         yield return ("protocol_templates", c.ProtocolTemplates);
     }
 }
