@@ -3,8 +3,8 @@ using CommunityToolkit.Mvvm.ComponentModel;
 namespace AthleticsManager.App.ViewModels;
 
 /// <summary>
-/// Une ligne du fichier brut, vue par l'import, avec son état local à l'écran:
-/// en-tête, ignorée, exclue, éditée.
+/// One line of the raw file as the import sees it, with its state on screen:
+/// header, skipped, excluded, edited.
 /// </summary>
 public sealed partial class ImportLineVm(ImportViewModel owner, int number) : ObservableObject
 {
@@ -24,12 +24,12 @@ public sealed partial class ImportLineVm(ImportViewModel owner, int number) : Ob
     [ObservableProperty]
     private bool _isEdited;
 
-    /// <summary>Le numéro de ligne; il n'évolue pas.</summary>
+    /// <summary>The line number; it does not change.</summary>
     public int Number { get; } = number;
 
-    /// <summary>Les zones de la ligne.</summary>
+    /// <summary>The cells of the line.</summary>
     public ImportCellVm[] Cells { get; internal set; } = [];
 
-    /// <summary>La ViewModel propriétaire.</summary>
+    /// <summary>The owning view model.</summary>
     public ImportViewModel Owner { get; } = owner;
 }

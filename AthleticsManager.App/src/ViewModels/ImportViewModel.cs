@@ -167,10 +167,10 @@ public sealed partial class EventMapVm : ObservableObject
 }
 
 
-/// <summary>Bearbeitet eine zeilenweise Meldeliste: Felder, Spalten, Überschriftenzeile, Auslassungen und – bei Rasterlisten – das Ereignis, dem jede Ereigniszeile entspricht, bis die Liste vollständig bestimmt und eingelesen werden kann.</summary>
+/// <summary>Edits an entry list line by line: fields, columns, the header line, skipped lines and – in grid lists – the event that each event line stands for, until the list is fully determined and can be read in.</summary>
 public sealed partial class ImportViewModel : ObservableObject
 {
-    /// <summary>Höchstzahl angezeigter Zeilen.</summary>
+    /// <summary>The most lines shown.</summary>
     public const int PreviewRows = 3000;
 
     private readonly CompetitionSession _session;
@@ -209,10 +209,10 @@ public sealed partial class ImportViewModel : ObservableObject
         ? string.Format(CultureInfo.CurrentCulture, Strings.Import_RowsShown, PreviewRows, _source.OriginalLines.Count)
         : _source.HasEdits ? Strings.Import_Edited : Strings.Import_EditHint;
 
-    /// <summary>Spalten und Zeilen der Bearbeitungsseite wurden neu geladen.</summary>
+    /// <summary>The columns and lines of the editing page were reloaded.</summary>
     public event EventHandler? LayoutChanged;
 
-    /// <summary>Die <c>Blatt</c>-Bedienung entfällt bei einer Listendatei.</summary>
+    /// <summary>A list file has no <c>sheet</c> choice.</summary>
     public IReadOnlyList<Option<int>> Sheets { get; }
     public bool HasSheets => _source.IsWorkbook && Sheets.Count > 1;
 
@@ -257,7 +257,7 @@ public sealed partial class ImportViewModel : ObservableObject
         // At least one cell column per row, so an empty source still yields rows that can be
         // shown.
         var width = Math.Max(_source.Width, 1);
-        // Die Vorschau wird begrenzt.
+        // The preview is limited.
         foreach (var l in _source.OriginalLines.Take(PreviewRows))
         {
             // Lines above the header line count as skipped only in a table; line lists have no
@@ -332,7 +332,7 @@ public sealed partial class ImportViewModel : ObservableObject
         // other column; the loading flag stops that nested call.
         var value = column.Selected.Column;
         _loading = true;
-        // Jeder Wert darf nur einmal vorkommen, sonst ist die Zeile nicht eindeutig.
+        // Each value may occur only once, otherwise the line is ambiguous.
         if (value != EntryColumn.Skip)
             foreach (var other in Columns.Where(c => !ReferenceEquals(c, column) && c.Selected.Column == value))
                 other.Selected = ColumnOptions[0];
@@ -369,7 +369,7 @@ public sealed partial class ImportViewModel : ObservableObject
         // top.
         foreach (var item in _mapping.Items.OrderBy(i => i.IsResolved ? 1 : 0).ThenBy(i => i.Raw, StringComparer.CurrentCultureIgnoreCase))
         {
-            // Geschlecht, Nummer und Bezeichnung – mehr braucht die Zuordnung nicht, und nur das soll man sehen können.
+            // Gender, number and name – the mapping needs no more, and only that is to be seen.
             var options = new List<Option<long?>> { new(null, Strings.Import_EventSkip) };
             // With a known gender only events of that gender or mixed events are offered; without
             // one all events are.
@@ -413,7 +413,7 @@ public sealed partial class ImportViewModel : ObservableObject
         // Returns without closing when the run fails or yields no report, so the user can go on
         // editing.
         if (!_session.Run(Strings.Action_Import, w => EntryImport.Run(w, file, mapping), out ImportReport? report) || report == null) return;
-        // Nur hier, nach erfolgreicher Übernahme – in der Vorschau hätten Änderungen, die man noch verwirft, schon zugeordnet.
+        // Only here, after a successful import – in the preview, changes that may still be discarded would already be remembered.
         _aliases.Remember(mapping.ManualAliases());
         // Closed before reporting, so the message appears after the import page is gone.
         _close();

@@ -1,11 +1,11 @@
 namespace AthleticsManager.App.ViewModels;
 
 /// <summary>
-/// Un navigateur qui ne fait rien.
+/// A navigator that does nothing.
 /// </summary>
 public sealed class NoNavigation : INavigator
 {
-    /// <summary>Le navigateur neutre partagé; sans état, donc partageable sans risque.</summary>
+    /// <summary>The shared neutral navigator; it holds no state, so it is safe to share.</summary>
     public static NoNavigation Instance { get; } = new();
 
     /// <inheritdoc />

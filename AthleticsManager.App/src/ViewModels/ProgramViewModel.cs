@@ -190,7 +190,7 @@ public sealed partial class ProgramViewModel : ObservableObject
     public ResultsViewModel Results { get; }
     public StandingsViewModel Standings { get; }
 
-    /// <summary>Die Vorrunde zur gewählten Zeile.</summary>
+    /// <summary>The round of the selected row.</summary>
     public Round? CurrentRound => SelectedRound == null
         ? null
         : Data.Rounds.FirstOrDefault(x => x.Id == SelectedRound.RoundId);
@@ -204,7 +204,7 @@ public sealed partial class ProgramViewModel : ObservableObject
 
     partial void OnSelectedRoundChanged(RoundItemVm? value) => ShowRound();
 
-    // --- Mehrfachauswahl ------------------------------------------------
+    // --- Multi-selection ------------------------------------------------
 
     public Action<IList> SelectionHandler => SetSelection;
 
@@ -220,7 +220,7 @@ public sealed partial class ProgramViewModel : ObservableObject
         Editor.SelectedRoundsChanged();
     }
 
-    /// <summary>Vorrunden-Ids der Auswahl — bzw. der angezeigten, wenn keine ausgewählt ist.</summary>
+    /// <summary>The round ids of the selection — or of the shown rows when none is selected.</summary>
     public IReadOnlyList<long> SelectedRoundIds()
     {
         // The multi-selection takes priority; without it the single selected row is used, and
@@ -242,7 +242,7 @@ public sealed partial class ProgramViewModel : ObservableObject
         return SelectedRound == null ? new List<long>() : new List<long> { SelectedRound.EventId };
     }
 
-    // --- Liste ----------------------------------------------------------
+    // --- List -----------------------------------------------------------
 
     private void Refresh()
     {
@@ -301,7 +301,7 @@ public sealed partial class ProgramViewModel : ObservableObject
             // Rounds without a start time sort as DateTime.MaxValue, which places them after every
             // scheduled round.
             row.StartKey = round.StartTime ?? DateTime.MaxValue;
-            // Ergebnisse entscheiden; noch keine Leistung → die Meldeliste der Disziplin.
+            // Results decide; with no performance yet → the event's entry list.
             row.Participants = counts.TryGetValue(round.Id, out var n) ? n
                 : round.Number == 1 && entries.TryGetValue(ev.Id, out var m) ? m : 0;
             row.CanSeed = row.State is RoundState.NotSeeded or RoundState.Seeded;
@@ -354,8 +354,8 @@ public sealed partial class ProgramViewModel : ObservableObject
     }
 
     /// <summary>
-    /// Startdatum und -uhrzeit der Vorrundenliste. Ohne Datum gilt der bisherige
-    /// Tag, sonst der Wettkampfbeginn oder heute; ohne Uhrzeit zählt nur das Datum.
+    /// Start date and time of a round in the list. Without a date the previous day holds,
+    /// else the competition start or today; without a time only the date counts.
     /// </summary>
     internal bool TryParseStart(
         string date, string time, DateTime? previous,
@@ -424,7 +424,7 @@ public sealed partial class ProgramViewModel : ObservableObject
             w => EventOperations.UpdateRounds(w, [row.RoundId], r => r.StartTime = start));
     }
 
-    // --- Befehle --------------------------------------------------------
+    // --- Commands -------------------------------------------------------
 
     [RelayCommand]
     private void AddEvent()
@@ -463,7 +463,7 @@ public sealed partial class ProgramViewModel : ObservableObject
             w => EventOperations.Delete(w, ids));
     }
 
-    /// <summary>Die ganze Auswahl — jede Vorrunde wird eigenständig gelost.</summary>
+    /// <summary>The whole selection — each round is drawn on its own.</summary>
     [RelayCommand(CanExecute = nameof(HasSelection))]
     private void SeedSelected()
     {
@@ -485,7 +485,7 @@ public sealed partial class ProgramViewModel : ObservableObject
             return;
         }
         var d = Data;
-        // Nach Beginn der ersten Vorrunde, dann bisheriger Reihenfolge.
+        // By the start of the first round, then by the previous order.
         var order = d.Events
             .Select((e, i) => (e.Id, i, First: d.RoundsOf(e).Select(r => r.StartTime ?? DateTime.MaxValue)
                 .DefaultIfEmpty(DateTime.MaxValue).Min()))
@@ -546,7 +546,7 @@ public sealed partial class ProgramViewModel : ObservableObject
         }
     }
 
-    /// <summary>Wählt eine Vorrunde und einen Reiter; Suche und Filter werden notfalls zurückgesetzt.</summary>
+    /// <summary>Selects a round and a tab; search and filter are reset if need be.</summary>
     public void Select(long roundId, ProgramTab tab)
     {
         var row = Rounds.FirstOrDefault(r => r.RoundId == roundId);

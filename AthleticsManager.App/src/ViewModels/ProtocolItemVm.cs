@@ -2,13 +2,13 @@ using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace AthleticsManager.App.ViewModels;
 
-/// <summary>Ein Protokoll-Katalogeintrag mit Anlege-Haken.</summary>
+/// <summary>A protocol catalogue item with its tick box.</summary>
 public sealed partial class ProtocolItemVm : ObservableObject
 {
     public long Id { get; init; }
     public string Title { get; init; } = "";
     public string Info { get; init; } = "";
-    /// <summary>Bereits vorhandenes Protokoll.</summary>
+    /// <summary>A protocol that already exists.</summary>
     public bool IsFinished { get; init; }
     /// <summary>
     /// Observable, so the tick box and code that sets it stay in step.
@@ -16,8 +16,8 @@ public sealed partial class ProtocolItemVm : ObservableObject
     [ObservableProperty] private bool _isChecked;
 }
 
-/// <summary>Eine Spaltenzeile des Reiters „Spaltenwahl".
-/// Befüllung und Auswertung siehe <see cref="ProtocolsViewModel"/>.</summary>
+/// <summary>A column row of the "column choice" tab.
+/// For filling and reading see <see cref="ProtocolsViewModel"/>.</summary>
 public sealed partial class ColumnVm : ObservableObject
 {
     private readonly ProtocolsViewModel _owner;
@@ -32,7 +32,7 @@ public sealed partial class ColumnVm : ObservableObject
         _width = "";
     }
 
-    /// <summary>Spaltenkennung.</summary>
+    /// <summary>Column key.</summary>
     public string Key { get; init; }
     /// <summary>
     /// Setting these through the generated properties, even in an object initializer, notifies the
@@ -42,11 +42,11 @@ public sealed partial class ColumnVm : ObservableObject
     private bool _visible;
     [ObservableProperty]
     private string _header;
-    /// <summary>Breite wie eingegeben.</summary>
+    /// <summary>Width as entered.</summary>
     [ObservableProperty]
     private string _width;
 
-    /// <summary>Jede Zeilenänderung wird dem Besitzer gemeldet.</summary>
+    /// <summary>Every row change is reported to the owner.</summary>
     partial void OnVisibleChanged(bool value) => _owner.ColumnsEdited();
     /// <summary>
     /// A setter skips its handler when the new value equals the old one, so the owner is told only

@@ -3,25 +3,25 @@ using System.Collections.Generic;
 namespace AthleticsManager.App.ViewModels;
 
 /// <summary>
-/// Ergebnis-/Platzierungszeile, um eine DataGrid-Zeile auf den Athleten
-/// zurückführen zu können (Doppelklick öffnet den Athleten).
+/// A result or placing row, so that a DataGrid row can be traced back to its athlete
+/// (a double click opens the athlete).
 /// </summary>
 public sealed class StandingRowVm
 {
-    /// <summary>Der Athlet der Zeile — <c>null</c> für eine Staffel, die keine
-    /// Öffnung einzelner Athleten trägt.</summary>
+    /// <summary>The row's athlete — <c>null</c> for a relay, which opens no
+    /// single athlete.</summary>
     public long? AthleteId { get; init; }
 
-    /// <summary>Der bereits berechnete Platz (<c>0</c> = ausgeschieden).</summary>
+    /// <summary>The place already computed (<c>0</c> = eliminated).</summary>
     public int PlaceKey { get; init; }
 
-    /// <summary>Die numerische Startnummer.</summary>
+    /// <summary>The bib as a number.</summary>
     public int BibKey { get; init; }
 
-    /// <summary>Die numerische Leistung.</summary>
+    /// <summary>The mark as a number.</summary>
     public long MarkKey { get; init; }
 
-    /// <summary>Die numerische Laufnummer.</summary>
+    /// <summary>The heat number as a number.</summary>
     public int HeatKey { get; init; }
 
     /// <summary>
@@ -40,24 +40,24 @@ public sealed class StandingRowVm
     public string TeamPoints { get; init; } = "";
     public string Series { get; init; } = "";
     public string Note { get; init; } = "";
-    /// <summary>Ob mehrere Ergebnisse denselben Platz teilen.</summary>
+    /// <summary>Whether several results share this place.</summary>
     public bool Tie { get; init; }
-    /// <summary>Ob die Ergebniszeile außer Konkurrenz steht.</summary>
+    /// <summary>Whether the result row is out of competition.</summary>
     public bool OutOfCompetition { get; init; }
 }
 
 /// <summary>
-/// Zeile einer Mehrkampfwertung — Gesamtsumme und Werte je Disziplin.
+/// A row of a combined-event standing — the total and the values per discipline.
 /// </summary>
 public sealed class CombinedRowVm
 {
-    /// <summary>Der Athlet — die Zeile öffnet sich auf ihn.</summary>
+    /// <summary>The athlete — the row opens on them.</summary>
     public long? AthleteId { get; init; }
 
-    /// <summary>Der bereits berechnete Platz (<c>0</c> = ausgeschieden).</summary>
+    /// <summary>The place already computed (<c>0</c> = eliminated).</summary>
     public int PlaceKey { get; init; }
 
-    /// <summary>Die numerische Gesamtsumme.</summary>
+    /// <summary>The total as a number.</summary>
     public int TotalKey { get; init; }
 
     /// <summary>
@@ -69,14 +69,14 @@ public sealed class CombinedRowVm
     public string Team { get; init; } = "";
     public string Total { get; init; } = "";
 
-    /// <summary>Die angezeigten Werte je Disziplin.</summary>
+    /// <summary>The shown values per discipline.</summary>
     public System.Collections.Generic.IReadOnlyList<string> Disciplines
     { get; init; } = System.Array.Empty<string>();
 }
 
 /// <summary>
-/// Zeile einer Mannschaftswertung — ein Team mit Platz, Punkten und
-/// seinen Läufern.
+/// A row of a team score — a team with its place, points and
+/// runners.
 /// </summary>
 public sealed class CrossTeamRowVm
 {

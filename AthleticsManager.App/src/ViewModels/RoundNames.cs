@@ -6,8 +6,8 @@ using AthleticsManager.Core.Model;
 
 namespace AthleticsManager.App.ViewModels;
 
-/// <summary>Sprechender Rundenname für ein beliebiges Recordset: Namen je nach
-/// Disziplinart (technisch oder Lauf); fehlende vordere Runden erhalten den Zusatznamen.</summary>
+/// <summary>Round names for any number of rounds: names by the kind of
+/// discipline (field or track); missing earlier rounds get the extra name.</summary>
 public static class RoundNames
 {
     public static IReadOnlyList<string> For(Event ev, int count)

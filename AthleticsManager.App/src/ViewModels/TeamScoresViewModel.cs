@@ -7,7 +7,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace AthleticsManager.App.ViewModels;
 
-/// <summary>Team-Wertungen. Anzeige der Punktemengen-Auswertung.</summary>
+/// <summary>Team scores. Shows the scoring by points totals.</summary>
 public sealed partial class TeamScoresViewModel : ObservableObject
 {
     private readonly CompetitionSession _session;

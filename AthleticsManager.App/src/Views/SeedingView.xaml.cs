@@ -13,11 +13,11 @@ namespace AthleticsManager.App.Views;
 public partial class SeedingView : UserControl
 {
     /// <summary>
-    /// Teilnehmer zur Startbahn ziehen (Drag &amp; Drop), auf der Bahn frei umsortieren, mit der Tastatur
-    /// verschieben. Die Daten wandern über das <see cref="Dnd"/>-Payload (Formate <c>"seed"</c> bzw.
-    /// <c>"slot"</c>, jeweils <c>IReadOnlyList&lt;long&gt;</c>).
+    /// Drag participants onto a lane (drag &amp; drop), reorder them freely on the lanes, move them with the
+    /// keyboard. The data travels in the <see cref="Dnd"/> payload (formats <c>"seed"</c> and
+    /// <c>"slot"</c>, each an <c>IReadOnlyList&lt;long&gt;</c>).
     ///
-    /// Jede Vorlauf-Bahn ist eine eigene <c>ListBox</c>.
+    /// Each heat's lanes are a <c>ListBox</c> of their own.
     /// </summary>
     public SeedingView()
     {
@@ -26,10 +26,10 @@ public partial class SeedingView : UserControl
 
     private SeedingViewModel? Vm => DataContext as SeedingViewModel;
 
-    /// <summary>Gerade unter einem Drag hervorgehobene Bahn (Zeilen-Hintergrund), wird beim Verlassen/Drop geloescht.</summary>
+    /// <summary>The lane highlighted under a drag just now (row background), cleared on leave or drop.</summary>
     private ListBoxItem? _highlighted;
 
-    /// <summary>Die Vorlauf-Zeile (<c>ListBoxItem</c>) unter dem Zeiger.</summary>
+    /// <summary>The heat row (<c>ListBoxItem</c>) under the pointer.</summary>
     private static ListBoxItem? ItemUnder(DragEventArgs e)
     {
         // Walks up the visual tree from the hit element, since the drag source is usually a
@@ -44,7 +44,7 @@ public partial class SeedingView : UserControl
         return d as ListBoxItem;
     }
 
-    /// <summary>Hebt die bisher hervorgehobene Zeile ab und akzentuiert die neue.</summary>
+    /// <summary>Clears the row highlighted so far and highlights the new one.</summary>
     private void Highlight(ListBoxItem? item)
     {
         // Skipping the same item avoids clearing and re-setting the background on every DragOver
@@ -61,7 +61,7 @@ public partial class SeedingView : UserControl
         _highlighted?.SetValue(BackgroundProperty, (Brush)FindResource("AccentLight"));
     }
 
-    // Drop auf einer Vorlauf-Bahn (Zeilen- oder Lücken-Ziel) – es gibt pro Bahn eine ListBox.
+    // Drop on a heat's lanes (a row or a gap as target) – there is one ListBox per heat.
     private void OnSlotDragOver(object sender, DragEventArgs e)
     {
         // Three conditions must all hold: editing allowed, a "seed" or "slot" payload, and a
@@ -106,7 +106,7 @@ public partial class SeedingView : UserControl
         e.Handled = true;
     }
 
-    // Enter auf der Unseeded-Liste: den/die markierten Teilnehmer in die ersten freien Bahnen einsetzen.
+    // Enter on the unseeded list: put the selected participants into the first free lanes.
     private void OnUnseededKeyDown(object sender, KeyEventArgs e)
     {
         if (e.Key == Key.Return && Vm is { } vm)
@@ -131,8 +131,8 @@ public partial class SeedingView : UserControl
         var key = e.Key == Key.System ? e.SystemKey : e.Key;
         if (key == Key.Delete)
         {
-            // Multi-select: Entf schickt alle markierten Teilnehmer aus der Bahn/dem Vorlauf zurück nach
-            // unseeded (SelectedItems enthält jede markierte Zeile). Leere Slots (DragId 0) sind ausgeschlossen.
+            // Multi-select: Del sends every selected participant from the lane or heat back to
+            // unseeded (SelectedItems holds each selected row). Empty slots (DragId 0) are left out.
             vm.Unseed(list.SelectedItems.OfType<LaneSlotVm>().Select(s => s.DragId).Where(id => id != 0).ToList());
             e.Handled = true;
             return;
@@ -166,8 +166,8 @@ public partial class SeedingView : UserControl
         {
             return;
         }
-        // Fokus auf den verschobenen Slot in seiner neuen Container-Position erneut setzen – später im
-        // Event-Loop, nachdem das Layout neu ist.
+        // Focus the moved slot again in its new container – later in the
+        // event loop, once the layout is new.
         Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
         {
             // The slot may now sit in another heat's ListBox, so the owner is searched afresh
@@ -184,8 +184,8 @@ public partial class SeedingView : UserControl
     }
 
     /// <summary>
-    /// Die ListBox (Vorlauf-Bahn), die <paramref name="slot"/> anzeigt. Wir suchen im visuellen Baum
-    /// nach der ListBox, deren Items den <see cref="LaneSlotVm"/> enthalten.
+    /// The ListBox (a heat's lanes) that shows <paramref name="slot"/>. The visual tree is searched
+    /// for the ListBox whose Items contain the <see cref="LaneSlotVm"/>.
     /// </summary>
     private ListBox? FindListFor(LaneSlotVm slot)
     {

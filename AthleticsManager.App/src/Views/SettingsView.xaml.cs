@@ -5,8 +5,8 @@ namespace AthleticsManager.App.Views;
 public partial class SettingsView : UserControl
 {
     /// <summary>
-    /// Einstellungen sind bindingsgetrieben – es gibt also nichts Code-Behind-seitiges aufzulösen; der
-    /// Konstruktor lädt nur die XAML-Visual-Tree.
+    /// The settings are driven by bindings – so there is nothing for code-behind to resolve; the
+    /// constructor only loads the XAML visual tree.
     /// </summary>
     public SettingsView() => InitializeComponent();
 }

@@ -5,8 +5,8 @@ namespace AthleticsManager.App.Views;
 public partial class TeamScoresView : UserControl
 {
     /// <summary>
-    /// Teilnehmerstände nach Team: bindingsgetrieben, es gibt nichts Code-Behind-seitiges aufzulösen; der
-    /// Konstruktor lädt nur die XAML-Visual-Tree.
+    /// Standings by team: driven by bindings, there is nothing for code-behind to resolve; the
+    /// constructor only loads the XAML visual tree.
     /// </summary>
     public TeamScoresView() => InitializeComponent();
 }
