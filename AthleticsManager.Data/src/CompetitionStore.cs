@@ -18,14 +18,14 @@ using MarkKind = AthleticsManager.Core.Marks.MarkKind;
 namespace AthleticsManager.Data
 {
     /// <summary>
-    /// Ein *.tfa ist eine SQLite-Datei. Diese Klasse liest sie als Ganzes und schreibt Änderungen
-    /// als Vorgänge, die rückgängig gemacht werden können; geöffnet wird über
+    /// An *.amc file is an SQLite file. This class reads it as a whole and writes changes
+    /// as actions that can be undone; it is opened through
     /// <see cref="CompetitionDatabase.Open"/>.
     /// </summary>
     public sealed class CompetitionStore : System.IDisposable
     {
-        // Dapper ordnet Spalten mit Unterstrichen (out_of_competition) nicht von selbst den Properties
-        // (OutOfCompetition) zu; MatchNamesWithUnderscores schaltet das ein.
+        // Dapper does not map columns with underscores (out_of_competition) to the properties
+        // (OutOfCompetition) by itself; MatchNamesWithUnderscores turns that on.
         static CompetitionStore()
             => DefaultTypeMap.MatchNamesWithUnderscores = true;
 
@@ -42,18 +42,18 @@ namespace AthleticsManager.Data
         public static CompetitionStore Open(string path)
             => new CompetitionStore(path, CompetitionDatabase.Open(path));
 
-        /// <summary>Beschreibung des Vorgangs, den <see cref="Undo"/> rückgängig machen würde; null, wenn
-        /// es nichts rückgängig zu machen gibt.</summary>
+        /// <summary>Description of the action that <see cref="Undo"/> would undo; null when
+        /// there is nothing to undo.</summary>
         public string? UndoDescription => UndoLog.Peek(_connection, "undo");
 
-        /// <summary>Beschreibung des Vorgangs, den <see cref="Redo"/> wiederholen würde; null, wenn es
-        /// nichts zu wiederholen gibt.</summary>
+        /// <summary>Description of the action that <see cref="Redo"/> would redo; null when there
+        /// is nothing to redo.</summary>
         public string? RedoDescription => UndoLog.Peek(_connection, "redo");
 
         /// <summary>
-        /// Führt <paramref name="action"/> als einen einzigen Bearbeiten-Vorgang in einer Transaktion aus;
-        /// er wird unter <paramref name="description"/> aufgezeichnet und kann mit <see cref="Undo"/>
-        /// wieder rückgängig gemacht werden.
+        /// Runs <paramref name="action"/> as one single edit action in a transaction;
+        /// it is recorded under <paramref name="description"/> and can be undone with
+        /// <see cref="Undo"/>.
         /// </summary>
         public T Execute<T>(string description, System.Func<StoreWriter, T> action)
         {
@@ -79,9 +79,9 @@ namespace AthleticsManager.Data
             });
 
         /// <summary>
-        /// Führt <paramref name="action"/> wie in <see cref="Execute{T}"/> aus, nimmt aber am Ende ein
-        /// ROLLBACK statt COMMIT: es wird nichts geschrieben. So lässt sich vorab sehen, was eine Änderung
-        /// ergeben würde.
+        /// Runs <paramref name="action"/> as in <see cref="Execute{T}"/>, but ends with a
+        /// ROLLBACK instead of a COMMIT: nothing is written. So one can see beforehand what a change
+        /// would give.
         /// </summary>
         public T Preview<T>(System.Func<StoreWriter, T> action)
         {
@@ -98,15 +98,15 @@ namespace AthleticsManager.Data
             }
         }
 
-        /// <summary>Macht den letzten Vorgang rückgängig; null, wenn nichts rückgängig zu machen ist.</summary>
+        /// <summary>Undoes the last action; null when there is nothing to undo.</summary>
         public string? Undo() => UndoLog.Replay(_connection, "undo");
 
-        /// <summary>Wiederholt den letzten rückgängig gemachten Vorgang; null, wenn nichts zu wiederholen ist.</summary>
+        /// <summary>Redoes the last undone action; null when there is nothing to redo.</summary>
         public string? Redo() => UndoLog.Replay(_connection, "redo");
 
         /// <summary>
-        /// Speichert eine Kopie der Datei unter <paramref name="path"/> (VACUUM INTO); eine dort
-        /// vorhandene Datei wird vorher gelöscht.
+        /// Saves a copy of the file at <paramref name="path"/> (VACUUM INTO); a file already
+        /// there is deleted first.
         /// </summary>
         public void SaveCopy(string path)
         {
@@ -118,10 +118,10 @@ namespace AthleticsManager.Data
 
         public void Dispose() => _connection.Dispose();
 
-        // ---------- Datei als Ganzes lesen ----------
+        // ---------- Reading the file as a whole ----------
 
         /// <summary>
-        /// Der gesamte Wettbewerbsinhalt der Datei.
+        /// The whole competition content of the file.
         /// </summary>
         public CompetitionData Load() => Load(_connection, null);
 
@@ -150,8 +150,8 @@ namespace AthleticsManager.Data
                 .Select(r => r.ToModel(eventById[r.EventId].MarkKind))
                 .Select(round =>
                 {
-                    // QualifyingStandard trägt die Mark-Art der Disziplin der Runde, nicht die der
-                    // Veranstaltung (Mehrkampf).
+                    // QualifyingStandard carries the mark kind of the round's discipline, not that of
+                    // the event (combined events).
                     if (round.QualifyingStandard is { } qs)
                         round.QualifyingStandard = new Mark(RoundMarkKind(eventById[round.EventId], round), qs.Value);
                     return round;
@@ -203,8 +203,8 @@ namespace AthleticsManager.Data
         }
 
         /// <summary>
-        /// Die Art der Marken in <paramref name="round"/>: bei einem Mehrkampf die der Disziplin der
-        /// Runde, sonst die Art der Veranstaltung.
+        /// The kind of the marks in <paramref name="round"/>: in a combined event that of the round's
+        /// discipline, else the event's kind.
         /// </summary>
         public static MarkKind RoundMarkKind(Event ev, Round round)
         {
@@ -217,7 +217,7 @@ namespace AthleticsManager.Data
             return ev.MarkKind;
         }
 
-        // ---------- gemeinsame Zeilen ----------
+        // ---------- Shared rows ----------
 
         internal static string GenderCode(Gender g) => g switch
         {
@@ -245,17 +245,17 @@ namespace AthleticsManager.Data
 
         internal static long? FromMark(Mark? mark) => mark?.Value;
 
-        /// <summary>Der Wind in 10tel-m/s, wie er in der Datei steht.</summary>
+        /// <summary>The wind in tenths of m/s, as the file holds it.</summary>
         internal static int? WindToTenths(decimal? wind)
             => wind is { } w ? (int)System.Math.Round(w * 10m) : null;
 
-        /// <summary>Der Wind in m/s aus dem Wert der Datei in 10tel-m/s.</summary>
+        /// <summary>The wind in m/s from the file's value in tenths of m/s.</summary>
         internal static decimal? WindFromTenths(long? tenths)
             => tenths is { } t ? t / 10m : null;
 
         /// <summary>
-        /// Datum und Zeit als ISO-Text für die Datei („yyyy-MM-ddTHH:mm:ss"); mit
-        /// <paramref name="dateOnly"/> nur das Datum („yyyy-MM-dd").
+        /// Date and time as ISO text for the file ("yyyy-MM-ddTHH:mm:ss"); with
+        /// <paramref name="dateOnly"/> only the date ("yyyy-MM-dd").
         /// </summary>
         internal static string? Iso(System.DateTime? d, bool dateOnly = false)
             => d?.ToString(dateOnly ? "yyyy-MM-dd" : "yyyy-MM-ddTHH:mm:ss",
@@ -294,7 +294,7 @@ namespace AthleticsManager.Data
                 ? ""
                 : JsonSerializer.Serialize(norms.Select(n => new NormJson { Rank = n.Rank, Mark = n.Mark.Value }).ToList());
 
-        // ---------- Dapper-Zeilen ----------
+        // ---------- Dapper rows ----------
 
         private sealed class AthleteRow
         {
@@ -371,7 +371,7 @@ namespace AthleticsManager.Data
             }
         }
 
-        /// <summary>Eine Rang-Norm, wie sie als JSON in der Spalte rank_norms steht.</summary>
+        /// <summary>A rank norm as it stands as JSON in the rank_norms column.</summary>
         internal sealed class NormJson
         {
             [JsonPropertyName("rank")] public string Rank { get; set; } = "";

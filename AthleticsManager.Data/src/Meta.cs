@@ -7,12 +7,12 @@ using Dapper;
 namespace AthleticsManager.Data;
 
 /// <summary>
-/// Die Wettkampf-Meta als Schlüssel-Wert-Paare, pro Wert eine eigene Zeile in der meta-Tabelle. Neben den
-/// Standardfeldern (Name, Ort, Datum …) liegen auch Einstellungen, Kampfrichter und Logos als eigene Schlüssel.
+/// The competition meta as key-value pairs, one row per value in the meta table. Besides the
+/// standard fields (name, location, date …) settings, judges and logos lie there under keys of their own.
 /// </summary>
 internal static class Meta
 {
-    /// <summary>Baut ein <see cref="Competition"/> aus den Meta-Zeilen; fehlende Schlüssel ergeben Standardwerte.</summary>
+    /// <summary>Builds a <see cref="Competition"/> from the meta rows; missing keys give default values.</summary>
     public static Competition ToCompetition(IReadOnlyDictionary<string, string> m)
     {
         // Missing keys fall back to empty strings, null dates, default settings and empty judge
@@ -52,7 +52,7 @@ internal static class Meta
     /// </summary>
     private static string Get(IReadOnlyDictionary<string, string> m, string key) => m.TryGetValue(key, out var v) ? v : "";
 
-    /// <summary>Alle Meta-Zeilen (Schlüssel-Wert-Paare) eines <see cref="Competition"/>.</summary>
+    /// <summary>All meta rows (key-value pairs) of a <see cref="Competition"/>.</summary>
     public static IEnumerable<(string Key, string Value)> FromCompetition(Competition c)
     {
         yield return ("name", c.Name);

@@ -11,9 +11,9 @@ using Microsoft.Data.Sqlite;
 namespace AthleticsManager.Data;
 
 /// <summary>
-/// Schreibt Änderungen auf einer offenen <see cref="SqliteConnection"/>, optional innerhalb einer
-/// <see cref="SqliteTransaction"/>. Einfügungen setzen die neu vergebene Id am Objekt; Meta-Werte, die
-/// Reihenfolge der Wettbewerbe und die Versuchsreihen werden nur dort geschrieben, wo sich Werte geändert haben.
+/// Writes changes on an open <see cref="SqliteConnection"/>, optionally inside a
+/// <see cref="SqliteTransaction"/>. Inserts set the newly assigned id on the object; meta values, the
+/// order of the events and the attempt series are written only where values have changed.
 /// </summary>
 public sealed class StoreWriter
 {
@@ -26,7 +26,7 @@ public sealed class StoreWriter
         _tx = transaction;
     }
 
-    /// <summary>Der aktuelle Inhalt.</summary>
+    /// <summary>The current content.</summary>
     public CompetitionData Load() => CompetitionStore.Load(_c, _tx);
 
     /// <summary>
@@ -38,9 +38,9 @@ public sealed class StoreWriter
 
     private void Run(string sql, object? param = null) => _c.Execute(sql, param, transaction: _tx);
 
-    // --- Wettkampf-Meta ---
-    // Schreibt alle Meta-Werte als Schlüssel-Wert-Paare; eine vorhandene Zeile wird nur aktualisiert,
-    // wenn sich ihr Wert tatsächlich geändert hat.
+    // --- Competition meta ---
+    // Writes all meta values as key-value pairs; an existing row is updated only
+    // when its value has really changed.
     public void SetCompetition(Competition competition)
     {
         foreach (var (key, value) in Meta.FromCompetition(competition))
@@ -53,7 +53,7 @@ public sealed class StoreWriter
         }
     }
 
-    // --- Mannschaften ---
+    // --- Teams ---
     public long InsertTeam(Team t) =>
         t.Id = Insert("INSERT INTO team (name, short_name, region) VALUES (@Name, @ShortName, @Region);", t);
 
@@ -61,7 +61,7 @@ public sealed class StoreWriter
 
     public void DeleteTeam(long id) => Run("DELETE FROM team WHERE id = @id;", new { id });
 
-    // --- Athleten ---
+    // --- Athletes ---
     private static object AthleteParams(Athlete a) => new
     {
         a.Id, a.Bib, a.LastName, a.FirstName, a.MiddleName, Gender = CompetitionStore.GenderCode(a.Gender),
@@ -89,7 +89,7 @@ public sealed class StoreWriter
 
     public void DeleteAthlete(long id) => Run("DELETE FROM athlete WHERE id = @id;", new { id });
 
-    // --- Staffeln-Start-Team ---
+    // --- Relay teams ---
     public long InsertRelayTeam(RelayTeam r) =>
         r.Id = Insert(
             "INSERT INTO relay_team (team_id, designation, gender, bib) VALUES (@TeamId, @Designation, @Gender, @Bib);",
@@ -102,7 +102,7 @@ public sealed class StoreWriter
 
     public void DeleteRelayTeam(long id) => Run("DELETE FROM relay_team WHERE id = @id;", new { id });
 
-    // --- Wettbewerbe ---
+    // --- Events ---
     private static object EventParams(Event e, int sortOrder) => new
     {
         e.Id, e.Number, e.Name, Gender = CompetitionStore.GenderCode(e.Gender), Discipline = e.Discipline.ToString(),
@@ -131,7 +131,7 @@ public sealed class StoreWriter
                 details = @Details, timing = @Timing, rank_norms = @RankNorms
             WHERE id = @Id;
             """,
-            // Die Reihenfolge wird separat durch SetEventOrder gesteuert – Updates auf einen bestehenden Wettbewerb überschreiben sie nicht.
+            // The order is set separately through SetEventOrder – updates of an existing event do not overwrite it.
             EventParams(e, 0));
 
     public void SetEventOrder(IReadOnlyList<long> eventIds)
@@ -144,7 +144,7 @@ public sealed class StoreWriter
 
     public void DeleteEvent(long id) => Run("DELETE FROM event WHERE id = @id;", new { id });
 
-    // --- Runden ---
+    // --- Rounds ---
     private static object RoundParams(Round r) => new
     {
         r.Id, r.EventId, r.Number, r.Name, StartTime = CompetitionStore.Iso(r.StartTime, false), r.Seeding.Lanes,
@@ -179,7 +179,7 @@ public sealed class StoreWriter
             """,
             RoundParams(r));
 
-    // --- Rekordlisten je Wettbewerb ---
+    // --- Record lists per event ---
     public void SetRecords(long eventId, IReadOnlyList<EventRecord> records)
     {
         // Records are replaced as a whole: all rows of the event are deleted and the list is
@@ -200,7 +200,7 @@ public sealed class StoreWriter
 
     public void DeleteRound(long id) => Run("DELETE FROM round WHERE id = @id;", new { id });
 
-    // --- Meldungen ---
+    // --- Entries ---
     private static object EntryParams(Entry e) => new
     {
         e.Id, e.EventId, e.AthleteId, e.RelayTeamId, SeedMark = CompetitionStore.FromMark(e.SeedMark),
@@ -238,11 +238,11 @@ public sealed class StoreWriter
             Run("INSERT INTO relay_member (entry_id, leg, athlete_id) VALUES (@entryId, @leg, @athleteId);", new { entryId, leg = i + 1, athleteId = athleteIds[i] });
     }
 
-    /// <summary>Fügt ein einzelnes Staffelmitglied ein.</summary>
+    /// <summary>Inserts a single relay member.</summary>
     public void InsertRelayMember(long entryId, int leg, long athleteId) =>
         Run("INSERT INTO relay_member (entry_id, leg, athlete_id) VALUES (@entryId, @leg, @athleteId);", new { entryId, leg, athleteId });
 
-    // --- Läufe ---
+    // --- Heats ---
     public long InsertHeat(Heat h) =>
         h.Id = Insert("INSERT INTO heat (round_id, number, wind) VALUES (@RoundId, @Number, @Wind);", new { h.RoundId, h.Number, Wind = CompetitionStore.WindToTenths(h.Wind) });
 
@@ -250,7 +250,7 @@ public sealed class StoreWriter
 
     public void DeleteHeat(long id) => Run("DELETE FROM heat WHERE id = @id;", new { id });
 
-    // --- Ergebnisse + Versuchsreihe ---
+    // --- Performances + attempt series ---
     private static object PerformanceParams(Performance p) => new
     {
         p.Id, p.RoundId, p.EntryId, p.HeatId, p.Lane, Mark = CompetitionStore.FromMark(p.Mark),
@@ -286,14 +286,14 @@ public sealed class StoreWriter
         WriteSeries(p);
     }
 
-    /// <summary>Verschiebt ein einzelnes Ergebnis in einen anderen Lauf bzw. auf eine andere Bahn.</summary>
+    /// <summary>Moves a single performance to another heat or lane.</summary>
     public void MovePerformance(long performanceId, long? heatId, int? lane) =>
         Run("UPDATE performance SET heat_id = @heatId, lane = @lane WHERE id = @performanceId;", new { performanceId, heatId, lane });
 
     public void DeletePerformance(long id) => Run("DELETE FROM performance WHERE id = @id;", new { id });
 
-    // Die Versuchsreihen (Weite, Höhe, Zwischenzeiten) werden nur dann neu aufgebaut (löschen + einfügen),
-    // wenn sie sich vom gespeicherten Stand unterscheiden.
+    // The attempt series (distance, height, splits) are rebuilt (delete + insert) only
+    // when they differ from what is stored.
     private void WriteSeries(Performance p)
     {
         // Attempts are compared as tuples of sequence, outcome code, mark and wind; any difference

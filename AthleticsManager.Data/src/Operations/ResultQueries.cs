@@ -11,7 +11,7 @@ namespace AthleticsManager.Data.Operations
 {
     public static class ResultQueries
     {
-        // Kombinierter Mehrkampf: Gesamtliste einer Punktequalifikation (Berechnung in Core.Combined).
+        // Combined event: the overall list of a points standing (computed in Core.Combined).
         public static IReadOnlyList<CombinedLine> Combined(this CompetitionData d, Event ev)
         {
             var rounds = d.RoundsOf(ev).ToList();
@@ -35,8 +35,8 @@ namespace AthleticsManager.Data.Operations
             return result.ToList();
         }
 
-        // Endplatzierungen eines Wettbewerbs: die Wertung der letzten Runde schließt ihn ab;
-        // eine kombinierte Wertung bildet ihre eigene Qualifikation.
+        // Final places of an event: the standing of the last round concludes it;
+        // a combined standing forms its own qualification.
         public static IReadOnlyList<(Entry Entry, int? Place)> FinalPlaces(CompetitionData d, Event ev)
         {
             if (RoundQueries.IsCombined(ev))
@@ -51,8 +51,8 @@ namespace AthleticsManager.Data.Operations
                 .Select(l => (entries[l.Performance.EntryId], l.Place)).ToList();
         }
 
-        // Disziplinpunkte je Team: Zuordnung Starter→Team, Punkte nach
-        // den in den Einstellungen hinterlegten Regeln ("Disziplinpunkte gesamt" je Team).
+        // Event points per team: each starter mapped to a team, points by
+        // the rules stored in the settings ("total event points" per team).
         public static IReadOnlyDictionary<long, decimal> EventPoints(this CompetitionData d, Event ev)
         {
             var teams = d.Teams.ToDictionary(t => t.Id);
@@ -65,8 +65,8 @@ namespace AthleticsManager.Data.Operations
             return scored.ToDictionary(s => (long)s.Line.Key!, s => s.Points);
         }
 
-        // Wertungstabellen je Geschlecht; Wettbewerbe, deren Punkte nicht berechnet werden können,
-        // werden gesammelt zurückgegeben.
+        // Score tables per gender; events whose points cannot be computed
+        // are collected and returned.
         public static TeamScores TeamScores(CompetitionData d)
         {
             var problems = new List<Event>();
